@@ -357,7 +357,7 @@ namespace JalvoRia.VBReport8.BarCode
 				errorNo = ErrorNo.NoError;
 				if (((int)value < 0) || ((int)value > 3))
 				{
-					errorNo = ErrorNo.Unit;
+					errorNo = ErrorNo.Rotate;
 				}
 				else
 				{

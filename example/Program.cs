@@ -1,0 +1,68 @@
+// Draws one barcode the way a caller uses the component:
+//   mono Example.exe OUTPUT Name=Value ...
+// Each Name=Value sets that BarCode property through its TypeDescriptor converter;
+// BinaryValue=PATH reads the file's bytes. The image format follows OUTPUT's extension.
+using System;
+using System.ComponentModel;
+using System.Drawing.Imaging;
+using System.IO;
+using JalvoRia.VBReport8.BarCode;
+
+internal static class Program
+{
+    private static int Main(string[] args)
+    {
+        if (args.Length < 1)
+        {
+            Console.Error.WriteLine("usage: Example.exe OUTPUT.(png|bmp|jpg|gif|tif) Name=Value ...");
+            return 2;
+        }
+        bool failed = false;
+        var barCode = new BarCode();
+        barCode.Error += (sender, e) =>
+        {
+            Console.Error.WriteLine("error: " + e.ErrorNo + ": " + ((BarCode)sender).ErrorMessage);
+            failed = true;
+        };
+        PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(barCode);
+        for (int i = 1; i < args.Length; i++)
+        {
+            int eq = args[i].IndexOf('=');
+            string name = eq < 0 ? args[i] : args[i].Substring(0, eq);
+            string text = eq < 0 ? "" : args[i].Substring(eq + 1);
+            PropertyDescriptor property = properties[name];
+            if (property == null)
+            {
+                Console.Error.WriteLine("unknown property: " + name);
+                return 2;
+            }
+            object value = name == "BinaryValue" ? File.ReadAllBytes(text) : property.Converter.ConvertFromInvariantString(text);
+            property.SetValue(barCode, value);
+        }
+
+        string output = args[0];
+        bool saved = barCode.Save(output, FormatOf(output), true);
+        Console.WriteLine("InternalValue: " + barCode.InternalValue);
+        BarCodeSizeD size = barCode.GetScaleSize(Unit.Millimeter);
+        Console.WriteLine("ScaleSize: " + size.Width.ToString("0.####") + " x " + size.Height.ToString("0.####") + " mm");
+        if (!saved)
+        {
+            Console.Error.WriteLine("not saved: " + output);
+        }
+        return failed || !saved ? 1 : 0;
+    }
+
+    private static ImageFormat FormatOf(string path)
+    {
+        switch (Path.GetExtension(path).ToLowerInvariant())
+        {
+            case ".bmp": return ImageFormat.Bmp;
+            case ".jpg":
+            case ".jpeg": return ImageFormat.Jpeg;
+            case ".gif": return ImageFormat.Gif;
+            case ".tif":
+            case ".tiff": return ImageFormat.Tiff;
+            default: return ImageFormat.Png;
+        }
+    }
+}

@@ -1,0 +1,257 @@
+/*
+ * The base of every symbology class. It holds the state that the Value setters fill (the encoded
+ * string, the check character and the module pattern) and the size that CalcBarCodeSize measures
+ * before an image of that size is made. The virtual CalcZoom, CalcBarWidth, CalcBarCodeSize and
+ * GetScaleSize serve the JAN/UPC family, whose module is 0.33 mm times Zoom. Draw turns the
+ * Graphics for Rotate, and the helpers fill bars, print the text and draw the DEMO mark, which every
+ * symbol carries.
+ */
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
+namespace JalvoRia.VBReport8.BarCode
+{
+    /// <summary>
+    /// バーコードの基本クラス
+    /// </summary>
+    internal abstract class BarCodeBase
+    {
+        protected BarCodeProperties barCodeProp;
+        protected ErrorNo errorNo;
+        protected string barCodeString = "";
+        protected char checkChar;
+        protected int length;
+        protected int patternSize;
+        protected byte[] barCodePattern;
+        protected BarCodeSizeD barCodeSize;
+        /// <summary>
+        /// バーコードキャラクタの高さ (ミリメートル)
+        /// </summary>
+        protected double charHeight;
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="barCodeProp">Containts information for a barcode</param>
+        protected BarCodeBase(BarCodeProperties barCodeProp)
+        {
+            this.barCodeProp = barCodeProp;
+        }
+
+        /// <summary>
+        /// バーコードの桁数
+        /// </summary>
+        public int Length
+        {
+            get { return length; }
+            set { length = value; }
+        }
+
+        /// <summary>
+        /// 処理結果
+        /// </summary>
+        public ErrorNo ErrorNo
+        {
+            get { return errorNo; }
+        }
+
+        /// <summary>
+        /// Sets Zoom (50 to 200) and, in pixel output, rounds the 0.33 mm module to whole pixels.
+        /// </summary>
+        protected internal virtual void CalcZoom(int zoom, bool isZoom)
+        {
+            barCodeProp.Zoom = zoom;
+            double symWidth = 0.33;
+            if (barCodeProp.Zoom < 50 || barCodeProp.Zoom > 200)
+            {
+                errorNo = isZoom ? ErrorNo.Zoom : ErrorNo.BarWidth;
+                if (zoom < 50) barCodeProp.Zoom = 50;
+                if (zoom > 200) barCodeProp.Zoom = 200;
+            }
+
+            if (barCodeProp.Unit == Unit.Pixel)
+            {
+                double dpi = barCodeProp.DpiX;
+                if (barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270)
+                    dpi = barCodeProp.DpiY;
+
+                // モジュール幅をピクセルにする
+                double sbw = symWidth * barCodeProp.Zoom / 100;
+                int npixel = (int)(sbw * dpi / 25.4 + 0.1);
+                if (npixel == 0) npixel++;
+
+                // ピクセルから倍率に戻す
+                while (true)
+                {
+                    sbw = npixel * (25.4 / dpi);
+                    barCodeProp.Zoom = (int)Math.Ceiling(100 * sbw / symWidth);
+                    if (barCodeProp.Zoom >= 50) break;
+                    npixel++;
+                }
+            }
+            barCodeProp.Point = barCodeProp.Zoom / 10.0;
+        }
+
+        /// <summary>
+        /// Turns BarWidth into a zoom; the subclasses that honour BarWidth override it.
+        /// </summary>
+        protected internal virtual void CalcBarWidth()
+        {
+        }
+
+        /// <summary>
+        /// Measures the symbol in millimetres, as the JAN/UPC Draw methods lay it out, sets the
+        /// font to the character height and stores the size in barCodeProp.BarCodeSize.
+        /// </summary>
+        protected internal virtual bool CalcBarCodeSize()
+        {
+            if (patternSize == 0 && barCodeSize.Width == 0)
+            {
+                barCodeSize = new BarCodeSizeD(
+                    ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 200, barCodeProp.DpiX),
+                    ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 100, barCodeProp.DpiY));
+                barCodeProp.BarCodeSize = barCodeSize;
+                return false;
+            }
+            if (barCodeProp.BarWidth != 0) CalcBarWidth();
+            SetCharHeight(2.4 * barCodeProp.Zoom / 100);
+
+            Unit unit = barCodeProp.Unit == Unit.Pixel ? Unit.Pixel : Unit.Millimeter;
+            double dpix = barCodeProp.DpiX;
+            double dpiy = barCodeProp.DpiY;
+            double fontPoint = barCodeProp.Font.Size * ConvertUnits.ConvertFromFontSize(barCodeProp.Font);
+            double messageHeight = barCodeProp.ShowMessage ? ConvertUnits.ConvertGraphicsUnit(GraphicsUnit.Point, unit, fontPoint, dpiy) : 0;
+            double barWidth = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 0.33 * barCodeProp.Zoom / 100, dpix);
+            if (unit == Unit.Pixel && (int)barWidth == 0)
+                barWidth = 1;
+            double barHeight = barCodeProp.BarHeight != 0 ?
+                ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, barCodeProp.InternalBarHeight, dpiy) :
+                ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 22.86 * barCodeProp.Zoom / 100, dpiy);
+            double symWidth = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, patternSize * barWidth, dpix);
+            double symHeight = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, barHeight + messageHeight, dpiy);
+            if (barCodeProp.ShowMessage)
+                symHeight += 0.3 * barCodeProp.Zoom / 100;
+            SetBarCodeSize(symWidth, symHeight);
+            return true;
+        }
+
+        /// <summary>
+        /// Sets charHeight (millimetres) from CharSize, or the given default when CharSize is 0,
+        /// and makes the font that height.
+        /// </summary>
+        protected void SetCharHeight(double defaultHeight)
+        {
+            double dpiY = barCodeProp.DpiY;
+            if (barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270)
+                dpiY = barCodeProp.DpiX;
+            double charSize = barCodeProp.InternalCharSize;
+            if (0 < charSize && charSize < 0.352778)
+                charSize = 0.352778;
+            charHeight = charSize > 0 ? charSize : defaultHeight;
+            barCodeProp.Font = new Font(barCodeProp.Font.Name,
+                (float)ConvertUnits.InternalConvertUnit(Unit.Millimeter, Unit.Point, charHeight, dpiY),
+                barCodeProp.Font.Style);
+        }
+
+        /// <summary>
+        /// Stores the unrotated size in millimetres, swapped for quarter turns.
+        /// </summary>
+        protected void SetBarCodeSize(double symWidth, double symHeight)
+        {
+            if (barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270)
+                barCodeSize = new BarCodeSizeD(symHeight, symWidth);
+            else
+                barCodeSize = new BarCodeSizeD(symWidth, symHeight);
+            barCodeProp.BarCodeSize = barCodeSize;
+        }
+
+        /// <summary>
+        /// The size in millimetres with each module a whole number of device pixels.
+        /// </summary>
+        protected internal virtual BarCodeSizeD GetScaleSize()
+        {
+            int nx = Convert.ToInt32(0.33 * barCodeProp.Zoom / 100 * barCodeProp.DpiX / 25.4);
+            if (nx == 0) nx = 1;
+            double symWidth = patternSize * nx * 25.4 / barCodeProp.DpiX;
+            bool turned = barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270;
+            double symHeight = turned ? barCodeSize.Width : barCodeSize.Height;
+            return turned ? new BarCodeSizeD(symHeight, symWidth) : new BarCodeSizeD(symWidth, symHeight);
+        }
+
+        /// <summary>
+        /// Turns the Graphics so that the rotated symbol sits at 0,0 and sets the text quality.
+        /// The subclass draws after this in pixels (pixel output) or millimetres.
+        /// </summary>
+        /// <param name="g">Graphics surface for drawing</param>
+        /// <param name="display">Mode of drawing depending on printer or display</param>
+        internal virtual void Draw(Graphics g, bool display)
+        {
+            g.TextRenderingHint = barCodeProp.TextRenderingHint;
+            double width = barCodeSize.Width;
+            double height = barCodeSize.Height;
+            if (!display && barCodeProp.Unit == Unit.Pixel)
+            {
+                // 画像と同じ大きさ (ピクセル) にする
+                width = (int)ConvertUnits.ConvertUnit(Unit.Millimeter, Unit.Pixel, width, barCodeProp.DpiX);
+                height = (int)ConvertUnits.ConvertUnit(Unit.Millimeter, Unit.Pixel, height, barCodeProp.DpiY);
+            }
+            switch (barCodeProp.Rotate)
+            {
+                case Rotate.Rotate90:
+                    g.TranslateTransform((float)width, 0);
+                    g.RotateTransform(90);
+                    break;
+                case Rotate.Rotate180:
+                    g.TranslateTransform((float)width, (float)height);
+                    g.RotateTransform(180);
+                    break;
+                case Rotate.Rotate270:
+                    g.TranslateTransform(0, (float)height);
+                    g.RotateTransform(270);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Fills a bar with the bar colour; in pixel output the edges fall on whole pixels.
+        /// </summary>
+        protected void FillRectangle(Graphics g, double x, double y, double w, double h, Unit unit, double dpiX, double dpiY)
+        {
+            if (unit == Unit.Pixel)
+            {
+                double left = Math.Round(x), top = Math.Round(y);
+                g.FillRectangle(barCodeProp.BarColorBrush, (float)left, (float)top,
+                    (float)(Math.Round(x + w) - left), (float)(Math.Round(y + h) - top));
+                return;
+            }
+            g.FillRectangle(barCodeProp.BarColorBrush, (float)x, (float)y, (float)w, (float)h);
+        }
+
+        /// <summary>
+        /// Draws the first count characters of text with the barcode font; in pixel output the
+        /// font is charHeightInPixels high.
+        /// </summary>
+        protected void DrawString(Graphics g, double x, double y, string text, int count, Unit unit, double dpiX, double dpiY, int charHeightInPixels)
+        {
+            string s = text.Length > count ? text.Substring(0, count) : text;
+            if (unit == Unit.Pixel)
+            {
+                using (Font font = new Font(barCodeProp.Font.FontFamily, Math.Max(1, charHeightInPixels), barCodeProp.Font.Style, GraphicsUnit.Pixel))
+                {
+                    g.DrawString(s, font, barCodeProp.BarColorBrush, (float)x, (float)y);
+                }
+                return;
+            }
+            g.DrawString(s, barCodeProp.Font, barCodeProp.BarColorBrush, (float)x, (float)y);
+        }
+
+        /// <summary>
+        /// 評価版の印 "DEMO" をバーの色で描きます。すべてのシンボルに描かれます。
+        /// </summary>
+        protected void DrawDemoString(Graphics g, double x, double y, bool display)
+        {
+            g.DrawString("DEMO", barCodeProp.Font, barCodeProp.BarColorBrush, (float)x, (float)y);
+        }
+    }
+}

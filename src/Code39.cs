@@ -1,0 +1,8 @@
+namespace JalvoRia.VBReport8.BarCode
+{
+    internal class Code39 : BarCodeBase
+    {
+        public Code39(BarCodeProperties barCodeProp) : base(barCodeProp) { }
+        public string Value { set { } }
+    }
+}
