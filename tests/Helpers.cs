@@ -29,6 +29,7 @@ namespace BarCode.Tests
             var reader = new BarcodeReader();
             reader.Options.TryHarder = true;
             reader.Options.PossibleFormats = formats;
+            reader.Options.ReturnCodabarStartEnd = true;
             Result result = reader.Decode(bitmap);
             Assert.True(result != null, "nothing read");
             return result;
