@@ -1059,12 +1059,19 @@ namespace JalvoRia.VBReport8.BarCode
             this.barCodeProp.PrintPositionX = x;
             this.barCodeProp.PrintPositionY = y;
             PrintDocument document = new PrintDocument();
+            document.BeginPrint += new PrintEventHandler(this.pd_BeginPrint);
             document.PrintPage += new PrintPageEventHandler(this.pd_PrintPage);
             document.DocumentName = documentName;
             document.Print();
             this.barCodeProp.PrintPositionX = 0.0;
             this.barCodeProp.PrintPositionY = 0.0;
             return true;
+        }
+
+        private void pd_BeginPrint(object sender, PrintEventArgs e)
+        {
+            // エラーのあるバーコードは印刷を始めない (Mono では PrintPage で取り消しても白紙のページが出る)
+            e.Cancel = this.CreateBarCode().ErrorNo != ErrorNo.None;
         }
 
         private void pd_PrintPage(object sender, PrintPageEventArgs e)

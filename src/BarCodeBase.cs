@@ -243,7 +243,19 @@ namespace JalvoRia.VBReport8.BarCode
                 }
                 return;
             }
-            g.DrawString(s, barCodeProp.Font, barCodeProp.BarColorBrush, (float)x, (float)y);
+            DrawText(g, s, barCodeProp.Font, x, y);
+        }
+
+        /// <summary>
+        /// Draws text at x,y through the world transform: libgdiplus places the point given to
+        /// DrawString wrongly when the page unit is not pixels.
+        /// </summary>
+        private void DrawText(Graphics g, string s, Font font, double x, double y)
+        {
+            GraphicsState state = g.Save();
+            g.TranslateTransform((float)x, (float)y);
+            g.DrawString(s, font, barCodeProp.BarColorBrush, 0, 0);
+            g.Restore(state);
         }
 
         /// <summary>
@@ -251,7 +263,7 @@ namespace JalvoRia.VBReport8.BarCode
         /// </summary>
         protected void DrawDemoString(Graphics g, double x, double y, bool display)
         {
-            g.DrawString("DEMO", barCodeProp.Font, barCodeProp.BarColorBrush, (float)x, (float)y);
+            DrawText(g, "DEMO", barCodeProp.Font, x, y);
         }
     }
 }
