@@ -42,14 +42,19 @@ internal static class Program
             }
             string name = eq < 0 ? args[i] : args[i].Substring(0, eq);
             string text = eq < 0 ? "" : args[i].Substring(eq + 1);
+            if (name == "BinaryValue")
+            {
+                // 書き込み専用のため TypeDescriptor には現れない
+                barCode.BinaryValue = File.ReadAllBytes(text);
+                continue;
+            }
             PropertyDescriptor property = properties[name];
             if (property == null)
             {
                 Console.Error.WriteLine("unknown property: " + name);
                 return 2;
             }
-            object value = name == "BinaryValue" ? File.ReadAllBytes(text) : property.Converter.ConvertFromInvariantString(text);
-            property.SetValue(barCode, value);
+            property.SetValue(barCode, property.Converter.ConvertFromInvariantString(text));
         }
 
         string output = args[0];
