@@ -80,6 +80,14 @@ namespace JalvoRia.VBReport8.BarCode
             }
 
             /// <summary>
+            /// Whether the segment carries characters in a mode.
+            /// </summary>
+            public bool IsData
+            {
+                get { return Mode == NUMERIC || Mode == ALPHANUMERIC || Mode == BYTE || Mode == KANJI; }
+            }
+
+            /// <summary>
             /// Characters in the segment (Kanji: byte pairs).
             /// </summary>
             public int Count
@@ -116,7 +124,7 @@ namespace JalvoRia.VBReport8.BarCode
                 }
                 catch
                 {
-                    errorNo = ErrorNo.QRSourceIsLarge;
+                    errorNo = ErrorNo.Value;
                 }
                 if (value != null && value.Length > 0)
                     barCodeProp.InternalValue = Encoding.Default.GetString(value);
@@ -340,16 +348,17 @@ namespace JalvoRia.VBReport8.BarCode
                 List<Segment> cut = part.Mode == AUTO ? Cut(part.Data) : new List<Segment> { part };
                 foreach (Segment segment in cut)
                 {
-                    if (segment.Mode > 0 && segment.Mode != ECI && segment.Mode != FNC1_FIRST && segment.Mode != FNC1_SECOND && segment.Data.Count == 0)
-                        continue;
-                    int max = segment.Mode == ECI || segment.Mode < 0 || segment.Mode == FNC1_FIRST || segment.Mode == FNC1_SECOND ? int.MaxValue : (1 << CountBits(segment.Mode)) - 1;
-                    int unit = segment.Mode == KANJI ? 2 : 1;
-                    for (int start = 0; ; start += max * unit)
+                    if (!segment.IsData)
                     {
-                        Segment piece = new Segment(segment.Mode) { Number = segment.Number };
-                        piece.Data.AddRange(segment.Data.GetRange(start, Math.Min(segment.Data.Count - start, max == int.MaxValue ? segment.Data.Count : max * unit)));
+                        result.Add(segment);
+                        continue;
+                    }
+                    int max = ((1 << CountBits(segment.Mode)) - 1) * (segment.Mode == KANJI ? 2 : 1);
+                    for (int start = 0; start < segment.Data.Count; start += max)
+                    {
+                        Segment piece = new Segment(segment.Mode);
+                        piece.Data.AddRange(segment.Data.GetRange(start, Math.Min(max, segment.Data.Count - start)));
                         result.Add(piece);
-                        if (start + max * (long)unit >= segment.Data.Count) break;
                     }
                 }
             }
@@ -435,7 +444,7 @@ namespace JalvoRia.VBReport8.BarCode
                     continue;
                 }
                 int header = HeaderBits(segment);
-                bool data = segment.Mode != ECI && segment.Mode != FNC1_FIRST && segment.Mode != FNC1_SECOND;
+                bool data = segment.IsData;
                 int count = segment.Count;
                 int done = 0;
                 while (true)
@@ -443,7 +452,8 @@ namespace JalvoRia.VBReport8.BarCode
                     int left = count - done;
                     int fits = left;
                     while (fits > 0 && header + (data ? DataBits(segment.Mode, fits) : 0) > store.FreeBit) fits--;
-                    if (fits == left || (fits > 0 && connect == QRConnect.ConnectAuto))
+                    bool room = header + (data ? DataBits(segment.Mode, fits) : 0) <= store.FreeBit;
+                    if (room && (fits == left || (fits > 0 && connect == QRConnect.ConnectAuto)))
                     {
                         WriteSegment(store, segment, done, fits);
                         done += fits;

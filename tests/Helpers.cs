@@ -31,6 +31,12 @@ namespace BarCode.Tests
             reader.Options.PossibleFormats = formats;
             reader.Options.ReturnCodabarStartEnd = true;
             Result result = reader.Decode(bitmap);
+            if (result == null)
+            {
+                // 2D symbols: as a pure image, the way ../shared/decode also tries
+                reader.Options.PureBarcode = true;
+                result = reader.Decode(bitmap);
+            }
             Assert.True(result != null, "nothing read");
             return result;
         }
