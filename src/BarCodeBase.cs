@@ -108,32 +108,38 @@ namespace JalvoRia.VBReport8.BarCode
         {
             if (patternSize == 0 && barCodeSize.Width == 0)
             {
-                barCodeSize = new BarCodeSizeD(
-                    ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 200, barCodeProp.DpiX),
-                    ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 100, barCodeProp.DpiY));
-                barCodeProp.BarCodeSize = barCodeSize;
+                SetBarCodeSize(Unit.Pixel, 200, 100);
                 return false;
             }
             if (barCodeProp.BarWidth != 0) CalcBarWidth();
             SetCharHeight(2.4 * barCodeProp.Zoom / 100);
-
-            Unit unit = barCodeProp.Unit == Unit.Pixel ? Unit.Pixel : Unit.Millimeter;
-            double dpix = barCodeProp.DpiX;
-            double dpiy = barCodeProp.DpiY;
-            double fontPoint = barCodeProp.Font.Size * ConvertUnits.ConvertFromFontSize(barCodeProp.Font);
-            double messageHeight = barCodeProp.ShowMessage ? ConvertUnits.ConvertGraphicsUnit(GraphicsUnit.Point, unit, fontPoint, dpiy) : 0;
-            double barWidth = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 0.33 * barCodeProp.Zoom / 100, dpix);
-            if (unit == Unit.Pixel && (int)barWidth == 0)
-                barWidth = 1;
-            double barHeight = barCodeProp.BarHeight != 0 ?
-                ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, barCodeProp.InternalBarHeight, dpiy) :
-                ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 22.86 * barCodeProp.Zoom / 100, dpiy);
-            double symWidth = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, patternSize * barWidth, dpix);
-            double symHeight = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, barHeight + messageHeight, dpiy);
-            if (barCodeProp.ShowMessage)
-                symHeight += 0.3 * barCodeProp.Zoom / 100;
+            double barWidth, barHeight, messageHeight, symWidth, symHeight;
+            MeasureProductCode(barCodeProp.Unit == Unit.Pixel ? Unit.Pixel : Unit.Millimeter, barCodeProp.DpiX, barCodeProp.DpiY,
+                out barWidth, out barHeight, out messageHeight, out symWidth, out symHeight);
             SetBarCodeSize(symWidth, symHeight);
             return true;
+        }
+
+        /// <summary>
+        /// The JAN/UPC measures in the drawing unit: module (0.33 mm x Zoom, at least a pixel),
+        /// bar height (BarHeight, or 22.86 mm x Zoom) and text height (the font's, 0 when hidden);
+        /// and the symbol in millimetres, with a 0.3 mm x Zoom gap above the text.
+        /// </summary>
+        protected void MeasureProductCode(Unit unit, double dpix, double dpiy, out double barWidth, out double barHeight,
+            out double messageHeight, out double symWidth, out double symHeight)
+        {
+            double fontPoint = barCodeProp.Font.Size * ConvertUnits.ConvertFromFontSize(barCodeProp.Font);
+            messageHeight = barCodeProp.ShowMessage ? ConvertUnits.ConvertGraphicsUnit(GraphicsUnit.Point, unit, fontPoint, dpiy) : 0;
+            barWidth = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 0.33 * barCodeProp.Zoom / 100, dpix);
+            if (unit == Unit.Pixel && (int)barWidth == 0)
+                barWidth = 1;
+            barHeight = barCodeProp.BarHeight != 0 ?
+                ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, barCodeProp.InternalBarHeight, dpiy) :
+                ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 22.86 * barCodeProp.Zoom / 100, dpiy);
+            symWidth = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, patternSize * barWidth, dpix);
+            symHeight = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, barHeight + messageHeight, dpiy);
+            if (barCodeProp.ShowMessage)
+                symHeight += 0.3 * barCodeProp.Zoom / 100;
         }
 
         /// <summary>
@@ -152,6 +158,56 @@ namespace JalvoRia.VBReport8.BarCode
             barCodeProp.Font = new Font(barCodeProp.Font.Name,
                 (float)ConvertUnits.InternalConvertUnit(Unit.Millimeter, Unit.Point, charHeight, dpiY),
                 barCodeProp.Font.Style);
+        }
+
+        /// <summary>
+        /// Stores a size measured in the given unit (pixels or millimetres), as SetBarCodeSize.
+        /// </summary>
+        protected void SetBarCodeSize(Unit unit, double symWidth, double symHeight)
+        {
+            SetBarCodeSize(ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, symWidth, barCodeProp.DpiX),
+                ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, symHeight, barCodeProp.DpiY));
+        }
+
+        /// <summary>
+        /// A size in whole pixels as millimetres, swapped for quarter turns (GetScaleSize).
+        /// </summary>
+        protected BarCodeSizeD ScaleSize(double symWidth, double symHeight)
+        {
+            double width = ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, symWidth, barCodeProp.DpiX);
+            double height = ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, symHeight, barCodeProp.DpiY);
+            if (barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270)
+                return new BarCodeSizeD(height, width);
+            return new BarCodeSizeD(width, height);
+        }
+
+        /// <summary>
+        /// The height of the text line under the bars (1.2 x charHeight) in the given unit, 0 when
+        /// it is hidden; whole pixels in pixel output.
+        /// </summary>
+        protected double MessageHeight(Unit unit, double dpiY)
+        {
+            double height = barCodeProp.ShowMessage ? ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, charHeight * 1.2, dpiY) : 0;
+            return unit == Unit.Pixel ? Math.Round(height) : height;
+        }
+
+        /// <summary>
+        /// Sets the page unit a symbol is drawn in: pixels (with DpiX/DpiY) for pixel output, else
+        /// millimetres (with the Graphics' resolution).
+        /// </summary>
+        protected Unit SetDrawUnit(Graphics g, bool display, out double dpiX, out double dpiY)
+        {
+            if (display || barCodeProp.Unit != Unit.Pixel)
+            {
+                g.PageUnit = GraphicsUnit.Millimeter;
+                dpiX = g.DpiX;
+                dpiY = g.DpiY;
+                return Unit.Millimeter;
+            }
+            g.PageUnit = GraphicsUnit.Pixel;
+            dpiX = barCodeProp.DpiX;
+            dpiY = barCodeProp.DpiY;
+            return Unit.Pixel;
         }
 
         /// <summary>

@@ -263,26 +263,18 @@ namespace JalvoRia.VBReport8.BarCode
             }
         }
 
-        private double MessageHeight(Unit unit, double dpiY)
-        {
-            double height = barCodeProp.ShowMessage ? ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, charHeight * 1.2, dpiY) : 0;
-            return unit == Unit.Pixel ? Math.Round(height) : height;
-        }
-
         protected internal override bool CalcBarCodeSize()
         {
             if (patternSize == 0)
             {
-                SetBarCodeSize(ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 200, barCodeProp.DpiX),
-                    ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 100, barCodeProp.DpiY));
+                SetBarCodeSize(Unit.Pixel, 200, 100);
                 return false;
             }
             SetCharHeight(2.4);
             Unit unit = barCodeProp.Unit == Unit.Pixel ? Unit.Pixel : Unit.Millimeter;
             double module, quiet, barHeight, width;
             Layout(unit, barCodeProp.DpiX, barCodeProp.DpiY, out module, out quiet, out barHeight, out width);
-            SetBarCodeSize(ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, width + quiet * 2, barCodeProp.DpiX),
-                ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, barHeight + MessageHeight(unit, barCodeProp.DpiY), barCodeProp.DpiY));
+            SetBarCodeSize(unit, width + quiet * 2, barHeight + MessageHeight(unit, barCodeProp.DpiY));
             return true;
         }
 
@@ -290,29 +282,16 @@ namespace JalvoRia.VBReport8.BarCode
         {
             double module, quiet, barHeight, width;
             Layout(Unit.Pixel, barCodeProp.DpiX, barCodeProp.DpiY, out module, out quiet, out barHeight, out width);
-            double symWidth = ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, width + quiet * 2, barCodeProp.DpiX);
-            double symHeight = ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, barHeight + MessageHeight(Unit.Pixel, barCodeProp.DpiY), barCodeProp.DpiY);
-            if (barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270)
-                return new BarCodeSizeD(symHeight, symWidth);
-            return new BarCodeSizeD(symWidth, symHeight);
+            return ScaleSize(width + quiet * 2, barHeight + MessageHeight(Unit.Pixel, barCodeProp.DpiY));
         }
 
         internal override void Draw(Graphics g, bool display)
         {
             Matrix sourceMatrix = g.Transform;
-            base.Draw(g, display);
-            double dpiX = barCodeProp.DpiX;
-            double dpiY = barCodeProp.DpiY;
-            Unit unit = Unit.Pixel;
             GraphicsUnit sourceGraphicsUnit = g.PageUnit;
-            g.PageUnit = GraphicsUnit.Pixel;
-            if (display || barCodeProp.Unit != Unit.Pixel)
-            {
-                g.PageUnit = GraphicsUnit.Millimeter;
-                dpiX = g.DpiX;
-                dpiY = g.DpiY;
-                unit = Unit.Millimeter;
-            }
+            base.Draw(g, display);
+            double dpiX, dpiY;
+            Unit unit = SetDrawUnit(g, display, out dpiX, out dpiY);
             double module, quiet, barHeight, width;
             Layout(unit, dpiX, dpiY, out module, out quiet, out barHeight, out width);
             g.FillRectangle(barCodeProp.BackColorBrush, 0, 0, (float)(width + quiet * 2), (float)(barHeight + MessageHeight(unit, dpiY)));

@@ -158,43 +158,20 @@ namespace JalvoRia.VBReport8.BarCode
         internal override void Draw(Graphics g, bool display)
         {
             System.Drawing.Drawing2D.Matrix oldMatrix = g.Transform;
-            base.Draw(g, display);
-
-            double dpix = barCodeProp.DpiX;
-            double dpiy = barCodeProp.DpiY;
-            Unit unit = Unit.Pixel;
             GraphicsUnit oldPageUnit = g.PageUnit;
-            g.PageUnit = GraphicsUnit.Pixel;
-            if (display || barCodeProp.Unit != Unit.Pixel)
-            {
-                g.PageUnit = GraphicsUnit.Millimeter;
-                dpix = g.DpiX;
-                dpiy = g.DpiY;
-                unit = Unit.Millimeter;
-            }
+            base.Draw(g, display);
+            double dpix, dpiy;
+            Unit unit = SetDrawUnit(g, display, out dpix, out dpiy);
             int iCharHeight = (int)ConvertUnits.InternalConvertUnit(Unit.Millimeter, Unit.Pixel, charHeight, dpiy);
 
+            double barWidth, doubleBarHeight, doubleMessageHeight, size1, size2;
+            MeasureProductCode(unit, dpix, dpiy, out barWidth, out doubleBarHeight, out doubleMessageHeight, out size1, out size2);
+            // 数字の幅は高さの 14/24 として、7 モジュールの中央に置く
             double fontPoint = barCodeProp.Font.Size * ConvertUnits.ConvertFromFontSize(barCodeProp.Font);
-            double doubleMessageHeight = ConvertUnits.ConvertGraphicsUnit(GraphicsUnit.Point, unit, fontPoint, dpiy);
-            double doubleMessageWidth = (doubleMessageHeight / 24) * 14;
-            if (barCodeProp.ShowMessage == false)
-                doubleMessageHeight = 0;
-
-            double barWidth = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 0.33 * barCodeProp.Zoom / 100, dpix);
-            if (unit == Unit.Pixel && (int)barWidth == 0)
-                barWidth = 1;
-            double doubleBarHeight;
-            if (barCodeProp.BarHeight != 0)
-                doubleBarHeight = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, barCodeProp.InternalBarHeight, dpiy);
-            else
-                doubleBarHeight = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 22.86 * barCodeProp.Zoom / 100, dpiy);
+            double doubleMessageWidth = ConvertUnits.ConvertGraphicsUnit(GraphicsUnit.Point, unit, fontPoint, dpiy) / 24 * 14;
             double doubleFlatHeight = doubleBarHeight;
             if (barCodeProp.FlatHeight == false)
                 doubleFlatHeight = doubleFlatHeight + ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, barCodeProp.Zoom / 100.0, dpiy);
-            double size1 = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, (patternSize * barWidth), dpix);
-            double size2 = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, (doubleBarHeight + doubleMessageHeight), dpiy);
-            if (barCodeProp.ShowMessage)
-                size2 = size2 + 0.3 * barCodeProp.Zoom / 100;
 
             g.FillRectangle(barCodeProp.BackColorBrush, 0, 0, (float)ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, size1, dpix),
                 (float)ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, size2, dpiy));

@@ -588,16 +588,14 @@ namespace JalvoRia.VBReport8.BarCode
         {
             if (patternSize == 0)
             {
-                SetBarCodeSize(ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 200, barCodeProp.DpiX),
-                    ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 100, barCodeProp.DpiY));
+                SetBarCodeSize(Unit.Pixel, 200, 100);
                 return false;
             }
             Unit unit = barCodeProp.Unit == Unit.Pixel ? Unit.Pixel : Unit.Millimeter;
             double module, rowHeight, quiet;
             int width;
             Layout(unit, barCodeProp.DpiX, barCodeProp.DpiY, out module, out rowHeight, out quiet, out width);
-            SetBarCodeSize(ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, module * width + quiet * 2, barCodeProp.DpiX),
-                ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, rowHeight * rows + quiet * 2, barCodeProp.DpiY));
+            SetBarCodeSize(unit, module * width + quiet * 2, rowHeight * rows + quiet * 2);
             return true;
         }
 
@@ -606,29 +604,16 @@ namespace JalvoRia.VBReport8.BarCode
             double module, rowHeight, quiet;
             int width;
             Layout(Unit.Pixel, barCodeProp.DpiX, barCodeProp.DpiY, out module, out rowHeight, out quiet, out width);
-            double symWidth = ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, module * width + quiet * 2, barCodeProp.DpiX);
-            double symHeight = ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, rowHeight * rows + quiet * 2, barCodeProp.DpiY);
-            if (barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270)
-                return new BarCodeSizeD(symHeight, symWidth);
-            return new BarCodeSizeD(symWidth, symHeight);
+            return ScaleSize(module * width + quiet * 2, rowHeight * rows + quiet * 2);
         }
 
         internal override void Draw(Graphics g, bool display)
         {
             Matrix sourceMatrix = g.Transform;
-            base.Draw(g, display);
-            double dpiX = barCodeProp.DpiX;
-            double dpiY = barCodeProp.DpiY;
-            Unit unit = Unit.Pixel;
             GraphicsUnit sourceGraphicsUnit = g.PageUnit;
-            g.PageUnit = GraphicsUnit.Pixel;
-            if (display || barCodeProp.Unit != Unit.Pixel)
-            {
-                g.PageUnit = GraphicsUnit.Millimeter;
-                dpiX = g.DpiX;
-                dpiY = g.DpiY;
-                unit = Unit.Millimeter;
-            }
+            base.Draw(g, display);
+            double dpiX, dpiY;
+            Unit unit = SetDrawUnit(g, display, out dpiX, out dpiY);
             double module, rowHeight, quiet;
             int width;
             Layout(unit, dpiX, dpiY, out module, out rowHeight, out quiet, out width);

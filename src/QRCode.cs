@@ -909,16 +909,14 @@ namespace JalvoRia.VBReport8.BarCode
         {
             if (patternSize == 0)
             {
-                SetBarCodeSize(ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 200, barCodeProp.DpiX),
-                    ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 100, barCodeProp.DpiY));
+                SetBarCodeSize(Unit.Pixel, 200, 100);
                 return false;
             }
             Unit unit = barCodeProp.Unit == Unit.Pixel ? Unit.Pixel : Unit.Millimeter;
             double module, quiet;
             Layout(unit, barCodeProp.DpiX, out module, out quiet);
             double side = module * size + quiet * 2;
-            SetBarCodeSize(ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, side, barCodeProp.DpiX),
-                ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, side, barCodeProp.DpiY));
+            SetBarCodeSize(unit, side, side);
             return true;
         }
 
@@ -927,26 +925,16 @@ namespace JalvoRia.VBReport8.BarCode
             double module, quiet;
             Layout(Unit.Pixel, barCodeProp.DpiX, out module, out quiet);
             double side = module * size + quiet * 2;
-            return new BarCodeSizeD(ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, side, barCodeProp.DpiX),
-                ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, side, barCodeProp.DpiY));
+            return ScaleSize(side, side);
         }
 
         internal override void Draw(Graphics g, bool display)
         {
             Matrix sourceMatrix = g.Transform;
-            base.Draw(g, display);
-            double dpiX = barCodeProp.DpiX;
-            double dpiY = barCodeProp.DpiY;
-            Unit unit = Unit.Pixel;
             GraphicsUnit sourceGraphicsUnit = g.PageUnit;
-            g.PageUnit = GraphicsUnit.Pixel;
-            if (display || barCodeProp.Unit != Unit.Pixel)
-            {
-                g.PageUnit = GraphicsUnit.Millimeter;
-                dpiX = g.DpiX;
-                dpiY = g.DpiY;
-                unit = Unit.Millimeter;
-            }
+            base.Draw(g, display);
+            double dpiX, dpiY;
+            Unit unit = SetDrawUnit(g, display, out dpiX, out dpiY);
             double module, quiet;
             Layout(unit, dpiX, out module, out quiet);
             double side = module * size + quiet * 2;

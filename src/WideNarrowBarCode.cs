@@ -104,29 +104,18 @@ namespace JalvoRia.VBReport8.BarCode
             width = quiet * 2 + nNarrow * narrow + nWide * wide + nGap * gap;
         }
 
-        /// <summary>
-        /// The height of the text line in the given unit, 0 when it is hidden.
-        /// </summary>
-        private double MessageHeight(Unit unit, double dpiY)
-        {
-            double height = barCodeProp.ShowMessage ? ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, charHeight * 1.2, dpiY) : 0;
-            return unit == Unit.Pixel ? Math.Round(height) : height;
-        }
-
         protected internal override bool CalcBarCodeSize()
         {
             if (patternSize == 0)
             {
-                SetBarCodeSize(ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 200, barCodeProp.DpiX),
-                    ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, 100, barCodeProp.DpiY));
+                SetBarCodeSize(Unit.Pixel, 200, 100);
                 return false;
             }
             SetCharHeight(DEFAULT_CHAR_HEIGHT);
             Unit unit = barCodeProp.Unit == Unit.Pixel ? Unit.Pixel : Unit.Millimeter;
             double narrow, wide, gap, quiet, barHeight, width;
             Layout(unit, barCodeProp.DpiX, barCodeProp.DpiY, out narrow, out wide, out gap, out quiet, out barHeight, out width);
-            SetBarCodeSize(ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, width, barCodeProp.DpiX),
-                ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, barHeight + MessageHeight(unit, barCodeProp.DpiY), barCodeProp.DpiY));
+            SetBarCodeSize(unit, width, barHeight + MessageHeight(unit, barCodeProp.DpiY));
             return true;
         }
 
@@ -134,30 +123,16 @@ namespace JalvoRia.VBReport8.BarCode
         {
             double narrow, wide, gap, quiet, barHeight, width;
             Layout(Unit.Pixel, barCodeProp.DpiX, barCodeProp.DpiY, out narrow, out wide, out gap, out quiet, out barHeight, out width);
-            double symWidth = ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, width, barCodeProp.DpiX);
-            double symHeight = ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter,
-                barHeight + MessageHeight(Unit.Pixel, barCodeProp.DpiY), barCodeProp.DpiY);
-            if (barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270)
-                return new BarCodeSizeD(symHeight, symWidth);
-            return new BarCodeSizeD(symWidth, symHeight);
+            return ScaleSize(width, barHeight + MessageHeight(Unit.Pixel, barCodeProp.DpiY));
         }
 
         internal override void Draw(Graphics g, bool display)
         {
             Matrix sourceMatrix = g.Transform;
-            base.Draw(g, display);
-            double dpiX = barCodeProp.DpiX;
-            double dpiY = barCodeProp.DpiY;
-            Unit unit = Unit.Pixel;
             GraphicsUnit sourceGraphicsUnit = g.PageUnit;
-            g.PageUnit = GraphicsUnit.Pixel;
-            if (display || barCodeProp.Unit != Unit.Pixel)
-            {
-                g.PageUnit = GraphicsUnit.Millimeter;
-                dpiX = g.DpiX;
-                dpiY = g.DpiY;
-                unit = Unit.Millimeter;
-            }
+            base.Draw(g, display);
+            double dpiX, dpiY;
+            Unit unit = SetDrawUnit(g, display, out dpiX, out dpiY);
             double narrow, wide, gap, quiet, barHeight, width;
             Layout(unit, dpiX, dpiY, out narrow, out wide, out gap, out quiet, out barHeight, out width);
             double messageHeight = MessageHeight(unit, dpiY);
