@@ -948,8 +948,8 @@ namespace JalvoRia.VBReport8.BarCode
                     FillRectangle(g, quiet + x * module, quiet + y * module, run * module, module, unit, dpiX, dpiY);
                     x += run - 1;
                 }
-            // 評価版の印はシンボルの中央に描く (誤り訂正が吸収する。余白に描くと読取りで範囲を誤る)
-            DrawDemoString(g, quiet + (size / 2 - 5) * module, quiet + (size / 2 - 2) * module, display);
+            // 評価版の印はシンボルの下端の中央に描く (誤り訂正が吸収する。余白に描くと読取りでシンボルの範囲を誤る)
+            DrawDemoString(g, quiet + (size / 2 - 5) * module, quiet + (size - 4) * module, display);
             g.PageUnit = sourceGraphicsUnit;
             g.Transform = sourceMatrix;
         }

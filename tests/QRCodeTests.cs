@@ -106,10 +106,11 @@ namespace BarCode.Tests
             int d = grid.GetLength(0);
             Assert.Equal(25, d);
             Assert.Equal(0x3CF9, Format(grid));
-            // Extension pattern at s = 13 on the right and bottom edges; the fixed 2x2 corner.
+            // Extension pattern at s = 13 on the right edge (the bottom one lies under the DEMO
+            // mark); the fixed 2x2 corner.
             for (int j = 13; j < 17; j++)
             {
-                Assert.True(grid[j, d - 1] && !grid[j, d - 2] && grid[d - 1, j] && !grid[d - 2, j]);
+                Assert.True(grid[j, d - 1] && !grid[j, d - 2]);
             }
             Assert.True(grid[d - 1, d - 1] && !grid[d - 1, d - 2] && !grid[d - 2, d - 1] && !grid[d - 2, d - 2]);
             // Codewords 0 (low nibble), 1 and 2 in the right-edge V-slots; codeword 45 in the last.
