@@ -120,8 +120,14 @@ namespace BarCode.Tests
             Assert.True(GuardBottom(Image(flat)) < GuardBottom(Image(Jan())));
             Code big = Jan(); big.CharSize = 20;
             Assert.True(Image(big).Height > plain.Height);
-            Code font = Jan(); font.Font = new Font(FontFamily.GenericSerif, 9);
-            Assert.Equal(plain.Width, Image(font).Width);
+            Code font = Jan(); font.Font = new Font(FontFamily.GenericMonospace, 9);
+            Bitmap monoText = Image(font), sansText = Image(Jan());
+            Assert.Equal(sansText.Size, monoText.Size);
+            bool differ = false;
+            for (int x = 0; x < sansText.Width; x++)
+                for (int y = sansText.Height * 4 / 5; y < sansText.Height; y++)
+                    differ |= sansText.GetPixel(x, y) != monoText.GetPixel(x, y);
+            Assert.True(differ);
 
             Code colours = Jan(); colours.BarColor = Color.Blue; colours.BackColor = Color.Yellow;
             Bitmap coloured = Image(colours);
