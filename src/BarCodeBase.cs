@@ -236,6 +236,22 @@ namespace JalvoRia.VBReport8.BarCode
         }
 
         /// <summary>
+        /// The 6-digit number after ESC X/Y/Z that starts at value[at], or -1 when it is not six
+        /// digits.
+        /// </summary>
+        protected static int EscapeNumber(byte[] value, int at)
+        {
+            int number = 0;
+            for (int j = at; j < at + 6; j++)
+            {
+                if (j >= value.Length || Tools.isdigit(value[j]) == 0)
+                    return -1;
+                number = number * 10 + value[j] - '0';
+            }
+            return number;
+        }
+
+        /// <summary>
         /// Turns the Graphics so that the rotated symbol sits at 0,0 and sets the text quality.
         /// The subclass draws after this in pixels (pixel output) or millimetres.
         /// </summary>

@@ -290,14 +290,8 @@ namespace JalvoRia.VBReport8.BarCode
                 }
                 else if (c == 'X' || c == 'Y' || c == 'Z')
                 {
-                    int number = 0;
-                    for (int j = 1; j <= 6; j++)
-                    {
-                        if (i + j >= value.Length || Tools.isdigit(value[i + j]) == 0)
-                            return ErrorNo.PDFGLIValue;
-                        number = number * 10 + value[i + j] - '0';
-                    }
-                    if (number > 811799)
+                    int number = EscapeNumber(value, i + 1);
+                    if (number < 0 || number > 811799)
                         return ErrorNo.PDFGLIValue;
                     i += 6;
                     parts.Add(new Part(ECI) { Number = number });

@@ -231,14 +231,8 @@ namespace JalvoRia.VBReport8.BarCode
                     case 'X':
                     case 'Y':
                     case 'Z':
-                        int number = 0;
-                        for (int j = 1; j <= 6; j++)
-                        {
-                            if (i + j >= value.Length || Tools.isdigit(value[i + j]) == 0)
-                                return ErrorNo.QRECIAssin;
-                            number = number * 10 + value[i + j] - '0';
-                        }
-                        if (model == 1)
+                        int number = EscapeNumber(value, i + 1);
+                        if (number < 0 || model == 1)
                             return ErrorNo.QRECIAssin;
                         i += 6;
                         control = new Segment(ECI) { Number = number };
