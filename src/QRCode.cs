@@ -22,7 +22,7 @@ namespace JalvoRia.VBReport8.BarCode
     internal class QRCode : BarCodeBase
     {
         // モード指示子
-        private const int NUMERIC = 1, ALPHANUMERIC = 2, STRUCTURED = 3, BYTE = 4, FNC1_FIRST = 5, ECI = 7, KANJI = 8, FNC1_SECOND = 9;
+        private const int NUMERIC = 1, ALPHANUMERIC = 2, BYTE = 4, FNC1_FIRST = 5, ECI = 7, KANJI = 8, FNC1_SECOND = 9;
         // 自動で区切る部分と分割位置
         private const int AUTO = 0, NEXT_SYMBOL = -1;
 
