@@ -69,8 +69,9 @@ namespace JalvoRia.VBReport8.BarCode
         private void Layout(Unit unit, double dpiX, double dpiY, out double narrow, out double wide, out double gap, out double quiet, out double barHeight, out double width)
         {
             int nNarrow = 0, nWide = 0, nGap = 0;
-            foreach (byte e in barCodePattern)
+            for (int i = 0; i < patternSize; i++)
             {
+                byte e = barCodePattern[i];
                 if (e == GAP) nGap++;
                 else if (e == (byte)ElementType.WideBar || e == (byte)ElementType.WideSpace) nWide++;
                 else nNarrow++;

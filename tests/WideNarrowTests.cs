@@ -62,6 +62,7 @@ namespace BarCode.Tests
         [Theory]
         [InlineData(BarCodeType.Code39, "code39")]
         [InlineData(BarCodeType.Code39, "AB#")]
+        [InlineData(BarCodeType.Code39, "A*B")]
         [InlineData(BarCodeType.CodaBar, "12A4")]
         public void CharacterOutsideTheSetRaisesValue(BarCodeType type, string value)
         {
@@ -70,6 +71,18 @@ namespace BarCode.Tests
             barCode.Value = value;
             Assert.Null(barCode.GetBarCodeImage(System.Drawing.Imaging.ImageFormat.Png));
             Assert.Equal(new[] { ErrorNo.Value }, errors.ToArray());
+            // 寸法は例外にならず、バーのない大きさを返す
+            Assert.Equal(0, barCode.GetScaleSize(Unit.Pixel).Width);
+        }
+
+        [Theory]
+        [InlineData(CheckPattern.Modulus10Weight3, "1-2", "A1-23A")]   // over the digits 12
+        [InlineData(CheckPattern.Runes, "12-34", "A12-344A")]
+        [InlineData(CheckPattern.Modulus10Weight2, "1234-5678", "A1234-56784A")]
+        public void CodabarCheckCharacterSkipsTheSymbols(CheckPattern pattern, string value, string read)
+        {
+            var barCode = new Code { Type = BarCodeType.CodaBar, Value = value, StartChar = 'a', StopChar = 'a', CheckPattern = pattern };
+            Assert.Equal(read, Read(barCode, BarcodeFormat.CODABAR).Text);
         }
 
         [Fact]
