@@ -121,7 +121,7 @@ namespace JalvoRia.VBReport8.BarCode
         }
 
         /// <summary>
-        /// The JAN/UPC measures in the drawing unit: module (0.33 mm x Zoom, at least a pixel),
+        /// The JAN/UPC measures in the drawing unit: module (ModuleWidth),
         /// bar height (BarHeight, or 22.86 mm x Zoom) and text height (the font's, 0 when hidden);
         /// and the symbol in millimetres, with a 0.3 mm x Zoom gap above the text.
         /// </summary>
@@ -130,9 +130,7 @@ namespace JalvoRia.VBReport8.BarCode
         {
             double fontPoint = barCodeProp.Font.Size * ConvertUnits.ConvertFromFontSize(barCodeProp.Font);
             messageHeight = barCodeProp.ShowMessage ? ConvertUnits.ConvertGraphicsUnit(GraphicsUnit.Point, unit, fontPoint, dpiy) : 0;
-            barWidth = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 0.33 * barCodeProp.Zoom / 100, dpix);
-            if (unit == Unit.Pixel && (int)barWidth == 0)
-                barWidth = 1;
+            barWidth = ModuleWidth(unit, dpix);
             barHeight = barCodeProp.BarHeight != 0 ?
                 ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, barCodeProp.InternalBarHeight, dpiy) :
                 ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 22.86 * barCodeProp.Zoom / 100, dpiy);
@@ -140,6 +138,16 @@ namespace JalvoRia.VBReport8.BarCode
             symHeight = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, barHeight + messageHeight, dpiy);
             if (barCodeProp.ShowMessage)
                 symHeight += 0.3 * barCodeProp.Zoom / 100;
+        }
+
+        /// <summary>
+        /// The JAN/UPC module, 0.33 mm x Zoom, in the given unit; in pixel output the whole number
+        /// of pixels (at least one) that CalcZoom settled on, so that every module is that wide.
+        /// </summary>
+        protected double ModuleWidth(Unit unit, double dpix)
+        {
+            double barWidth = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 0.33 * barCodeProp.Zoom / 100, dpix);
+            return unit == Unit.Pixel ? Math.Max(1, Math.Round(barWidth)) : barWidth;
         }
 
         /// <summary>

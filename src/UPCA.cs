@@ -265,7 +265,7 @@ namespace JalvoRia.VBReport8.BarCode
 
             // One module is 0.33 mm scaled by Zoom, so zoom 150 gives 0.495 mm; in pixel output a
             // width below one pixel is raised to one.
-            double barWidth = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 0.33 * barCodeProp.Zoom / 100, dpix);
+            double barWidth = ModuleWidth(unit, dpix);
             if (unit == Unit.Pixel && (int)barWidth == 0)
                 barWidth = 1;
             // An explicit BarHeight takes precedence; otherwise the height is 22.86 mm scaled by

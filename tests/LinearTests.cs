@@ -32,6 +32,23 @@ namespace BarCode.Tests
         }
 
         [Theory]
+        [InlineData(BarCodeType.JAN8, "5512345", "55123457", BarcodeFormat.EAN_8, 67)]
+        [InlineData(BarCodeType.UPCA, "18514832221", "185148322211", BarcodeFormat.UPC_A, 95)]
+        [InlineData(BarCodeType.UPCE, "0043889", "00438896", BarcodeFormat.UPC_E, 51)]
+        public void ModulesAreWholePixelsAtTheDefaults(BarCodeType type, string value, string read, BarcodeFormat format, int modules)
+        {
+            var barCode = new Code { Type = type, Value = value };
+            Bitmap image = Image(barCode);
+            Assert.Equal(read, Read(image, format).Text);
+            // 96 dpi、Zoom 80 のモジュールは 1 ピクセル: ガードからガードまでがモジュール数と同じ
+            int first = image.Width, last = 0;
+            for (int x = 0; x < image.Width; x++)
+                if (Dark(image, x, image.Height / 3)) { first = System.Math.Min(first, x); last = x; }
+            Assert.Equal(modules, last - first + 1);
+            Assert.Equal(image.Width, barCode.GetScaleSize(Unit.Pixel).Width);
+        }
+
+        [Theory]
         [InlineData(BarCodeType.ITF14, "1234567890123", "12345678901231")]
         [InlineData(BarCodeType.ITF6, "12345", "123457")]
         [InlineData(BarCodeType.ITF16, "123456789012345", "1234567890123452")]
