@@ -327,6 +327,26 @@ namespace JalvoRia.VBReport8.BarCode
         }
 
         /// <summary>
+        /// The width of text as DrawString draws it, in the drawing unit. Millimetres are measured
+        /// in pixels: libgdiplus gives MeasureString in pixels whatever the page unit.
+        /// </summary>
+        protected double MeasureString(Graphics g, string text, Unit unit, double dpiX, int charHeightInPixels)
+        {
+            if (unit != Unit.Pixel)
+            {
+                GraphicsUnit pageUnit = g.PageUnit;
+                g.PageUnit = GraphicsUnit.Pixel;
+                double pixels = g.MeasureString(text, barCodeProp.Font).Width;
+                g.PageUnit = pageUnit;
+                return ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, pixels, dpiX);
+            }
+            using (Font font = new Font(barCodeProp.Font.FontFamily, Math.Max(1, charHeightInPixels), barCodeProp.Font.Style, GraphicsUnit.Pixel))
+            {
+                return g.MeasureString(text, font).Width;
+            }
+        }
+
+        /// <summary>
         /// Draws text at x,y through the world transform: libgdiplus places the point given to
         /// DrawString wrongly when the page unit is not pixels.
         /// </summary>

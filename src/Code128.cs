@@ -308,14 +308,14 @@ namespace JalvoRia.VBReport8.BarCode
             }
             if (barCodeProp.ShowMessage)
             {
-                // 文字幅は高さの 14/24。GS1Fixed は MessageAlign の位置、ほかは中央に置く
+                // 描く文字の幅を測り、GS1Fixed は MessageAlign の位置、ほかは中央に置く
                 double height = ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, charHeight, dpiY);
-                double textWidth = height / 24 * 14 * message.Length;
+                int charHeightInPixels = (int)ConvertUnits.InternalConvertUnit(Unit.Millimeter, Unit.Pixel, charHeight, dpiY);
+                double textWidth = MeasureString(g, message, unit, dpiX, charHeightInPixels);
                 double left = quiet + (width - textWidth) / 2;
                 if (barCodeProp.Type == BarCodeType.GS1Fixed && barCodeProp.MessageAlign != MessageAlign.Center)
                     left = barCodeProp.MessageAlign == MessageAlign.Left ? quiet : quiet + width - textWidth;
-                DrawString(g, left, barHeight + height * 0.1, message, message.Length, unit, dpiX, dpiY,
-                    (int)ConvertUnits.InternalConvertUnit(Unit.Millimeter, Unit.Pixel, charHeight, dpiY));
+                DrawString(g, left, barHeight + height * 0.1, message, message.Length, unit, dpiX, dpiY, charHeightInPixels);
             }
             DrawDemoString(g, quiet, 0, display);
             g.PageUnit = sourceGraphicsUnit;

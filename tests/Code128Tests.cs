@@ -109,13 +109,20 @@ namespace BarCode.Tests
         [Fact]
         public void Gs1FixedTextFollowsMessageAlign()
         {
-            int[] lefts = new int[3];
+            var spans = new System.Tuple<int, int>[3];
+            int width = 0;
             foreach (MessageAlign align in new[] { MessageAlign.Left, MessageAlign.Center, MessageAlign.Right })
             {
-                var barCode = new Code { Type = BarCodeType.GS1Fixed, Value = Payment, MessageAlign = align, Font = new Font(FontFamily.GenericMonospace, 8) };
-                lefts[(int)align] = TextSpan(Image(barCode)).Item1;
+                Bitmap image = Image(new Code { Type = BarCodeType.GS1Fixed, Value = Payment, MessageAlign = align });
+                spans[(int)align] = TextSpan(image);
+                width = image.Width;
             }
-            Assert.True(lefts[0] < lefts[1] && lefts[1] < lefts[2]);
+            // 描いた幅で置く: 右寄せは切れずにバーの右端で終わり、中央寄せはバーの中央に来る
+            int textWidth = spans[0].Item2 - spans[0].Item1;
+            Assert.InRange(spans[0].Item1, 0, 3);
+            Assert.InRange(spans[2].Item2, width - 3, width - 1);
+            Assert.InRange(spans[2].Item2 - spans[2].Item1, textWidth - 1, textWidth + 1);
+            Assert.InRange(spans[1].Item1 + spans[1].Item2, width - 4, width + 2);
         }
 
         /// <summary>
