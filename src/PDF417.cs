@@ -318,6 +318,8 @@ namespace JalvoRia.VBReport8.BarCode
 
         private int mode;
         private int submode;
+        // テキストを埋めた 29 (PS) がまだ次の値にかかる (ECI を越えて残り、913 が使い切る)
+        private bool padded;
 
         /// <summary>
         /// Writes the data codewords of every part, in the compaction it forces or the one that
@@ -369,7 +371,10 @@ namespace JalvoRia.VBReport8.BarCode
                             int bytes = 1;
                             while (p + bytes < d.Count && Digits(d, p + bytes) < 13 && TextRun(d, p + bytes) < 5) bytes++;
                             if (bytes == 1 && mode == TEXT)
+                            {
                                 data.AddRange(new[] { BYTE_SHIFT, (int)d[p] });
+                                padded = false;
+                            }
                             else
                                 Bytes(d, p, bytes, data);
                             p += bytes;
@@ -465,12 +470,13 @@ namespace JalvoRia.VBReport8.BarCode
         }
 
         /// <summary>
-        /// Text compaction: two values per codeword, an odd count padded with 29.
+        /// Text compaction: two values per codeword, an odd count padded with 29; text after a
+        /// pad that nothing used up latches to text again, so that the shift reaches no character.
         /// </summary>
         private void Text(List<byte> d, int start, int count, List<int> data)
         {
             if (count == 0) return;
-            if (mode != TEXT)
+            if (mode != TEXT || padded)
             {
                 data.Add(TEXT_LATCH);
                 submode = ALPHA;
@@ -483,7 +489,8 @@ namespace JalvoRia.VBReport8.BarCode
                 for (int j = 0; j < v.Length - 1; j++) values.Add(v[j]);
                 submode = v[v.Length - 1];
             }
-            if (values.Count % 2 != 0) values.Add(29);
+            padded = values.Count % 2 != 0;
+            if (padded) values.Add(29);
             for (int i = 0; i < values.Count; i += 2) data.Add(values[i] * 30 + values[i + 1]);
         }
 

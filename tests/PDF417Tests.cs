@@ -111,10 +111,18 @@ namespace BarCode.Tests
             Bitmap image = Image(barCode);
             Assert.Equal(Text, ReadPdf(barCode).Text);
             // Row 0, data column 1 (after the length descriptor): codeword 921 in cluster 0.
+            Assert.Equal("11100111100110010", Codeword(image, 0, 1));
+        }
+
+        /// <summary>
+        /// The 17 modules at a row's data column (rows of Element x PDFRatio = 15 pixels).
+        /// </summary>
+        private static string Codeword(Bitmap image, int row, int column)
+        {
             var modules = new StringBuilder();
             for (int m = 0; m < 17; m++)
-                modules.Append(image.GetPixel(Quiet + (51 + m) * Module, Quiet + 10).GetBrightness() < 0.5f ? '1' : '0');
-            Assert.Equal("11100111100110010", modules.ToString());
+                modules.Append(image.GetPixel(Quiet + (34 + 17 * column + m) * Module, Quiet + row * 15 + 7).GetBrightness() < 0.5f ? '1' : '0');
+            return modules.ToString();
         }
 
         [Fact]
@@ -125,6 +133,11 @@ namespace BarCode.Tests
             data.AddRange(Encoding.UTF8.GetBytes("日本"));
             barCode.BinaryValue = data.ToArray();
             Assert.Equal("0123Helloraw日本", ReadPdf(barCode).Text);
+            // 奇数個のテキストを埋めた PS は ECI を越えて残るので、後のテキストはラッチ 900 から:
+            // 長さ 1 63 149 927 26 | 900 156 ... (行 1 の最初、クラスタ 3)
+            var odd = new Code { Type = BarCodeType.PDF417, Element = Module, Quiet = Quiet, QREscapeCode = 27, PDFColumn = 6, Value = "ABCDE\u001bX000026FGHIJ" };
+            Assert.Equal("ABCDEFGHIJ", ReadPdf(odd).Text);
+            Assert.Equal("10111111010110000", Codeword(Image(odd), 1, 0));
         }
 
         [Theory]
