@@ -76,7 +76,7 @@ namespace JalvoRia.VBReport8.BarCode
             m_BitPosition += Bit;
         }
 
-        public bool SetEnd(byte[] Source, int SourceLen, byte EscCode)
+        public bool SetEnd(byte[] Source, int SourceLen, byte EscCode, bool ShiftJis)
         {
             int i;
             int Temp;
@@ -90,7 +90,7 @@ namespace JalvoRia.VBReport8.BarCode
                 CheckTotal = 0;
                 for (i = 0; i < SourceLen; i++)
                 {
-                    if (Tools._ismbblead(Source[i]) != 0)
+                    if (ShiftJis && Tools._ismbblead(Source[i]) != 0)
                     {
                         CheckTotal ^= Source[i];
                         if (i + 1 >= Source.Length)

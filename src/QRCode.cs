@@ -101,6 +101,14 @@ namespace JalvoRia.VBReport8.BarCode
         private int level;
         private int size;
         /// <summary>
+        /// データが Shift_JIS か (漢字モードを自動で選べるのは Shift_JIS だけ)
+        /// </summary>
+        private bool shiftJis;
+        /// <summary>
+        /// FNC1 のデータか (英数字モードの % は %% と書く)
+        /// </summary>
+        private bool fnc1;
+        /// <summary>
         /// 描くシンボルのモジュール (true が暗)
         /// </summary>
         private bool[,] modules;
@@ -144,6 +152,8 @@ namespace JalvoRia.VBReport8.BarCode
             ErrorNo parsed = Parse(value, parts);
             if (parsed != ErrorNo.NoError)
                 return parsed;
+            shiftJis = IsShiftJis(value);
+            fnc1 = parts.Exists(part => part.Mode == FNC1_FIRST || part.Mode == FNC1_SECOND);
             bool empty = true;
             foreach (Segment part in parts)
                 if (part.Data.Count > 0) empty = false;
@@ -171,7 +181,7 @@ namespace JalvoRia.VBReport8.BarCode
             if (result != ErrorNo.NoError)
                 return result;
             barCodeProp.InternalQRVersion = (QRVersion)version;
-            if (!store.SetEnd(value, value.Length, barCodeProp.QREscapeCode))
+            if (!store.SetEnd(value, value.Length, barCodeProp.QREscapeCode, shiftJis))
                 return ErrorNo.QRKanji;
             if (barCodeProp.QRSymbolNumber >= store.SymbolCount)
                 return ErrorNo.QRSymbolOver;
@@ -291,6 +301,22 @@ namespace JalvoRia.VBReport8.BarCode
         }
 
         /// <summary>
+        /// Whether the data may be Shift_JIS: it is not when it reads as UTF-8 with no invalid
+        /// sequence and holds a multi-byte character.
+        /// </summary>
+        private static bool IsShiftJis(byte[] value)
+        {
+            try
+            {
+                return new UTF8Encoding(false, true).GetCharCount(value) == value.Length;
+            }
+            catch (ArgumentException)
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
         /// Whether the bytes at i are a Shift_JIS character that Kanji mode takes.
         /// </summary>
         private static bool IsKanji(List<byte> data, int i)
@@ -347,11 +373,15 @@ namespace JalvoRia.VBReport8.BarCode
                         result.Add(segment);
                         continue;
                     }
+                    // FNC1 の英数字モードでは % を %% と書く
+                    List<byte> data = segment.Data;
+                    if (fnc1 && segment.Mode == ALPHANUMERIC)
+                        data = new List<byte>(Encoding.ASCII.GetBytes(Encoding.ASCII.GetString(data.ToArray()).Replace("%", "%%")));
                     int max = ((1 << CountBits(segment.Mode)) - 1) * (segment.Mode == KANJI ? 2 : 1);
-                    for (int start = 0; start < segment.Data.Count; start += max)
+                    for (int start = 0; start < data.Count; start += max)
                     {
                         Segment piece = new Segment(segment.Mode);
-                        piece.Data.AddRange(segment.Data.GetRange(start, Math.Min(max, segment.Data.Count - start)));
+                        piece.Data.AddRange(data.GetRange(start, Math.Min(max, data.Count - start)));
                         result.Add(piece);
                     }
                 }
@@ -361,6 +391,7 @@ namespace JalvoRia.VBReport8.BarCode
 
         /// <summary>
         /// The cut of the bytes into modes with the fewest bits (costs counted in sixths of a bit).
+        /// Kanji mode only for Shift_JIS data; a % under FNC1 is two alphanumeric characters.
         /// </summary>
         private List<Segment> Cut(List<byte> data)
         {
@@ -386,9 +417,10 @@ namespace JalvoRia.VBReport8.BarCode
                     int length = modes[m] == KANJI ? 2 : 1;
                     if (modes[m] == NUMERIC && Tools.isdigit(data[i]) == 0) continue;
                     if (modes[m] == ALPHANUMERIC && alphanumeric.IndexOf((char)data[i]) < 0) continue;
-                    if (modes[m] == KANJI && !IsKanji(data, i)) continue;
-                    int go = cost[i, m] == int.MaxValue ? int.MaxValue : cost[i, m] + charCost[m];
-                    int start = startCost + (4 + CountBits(modes[m])) * 6 + charCost[m];
+                    if (modes[m] == KANJI && (!shiftJis || !IsKanji(data, i))) continue;
+                    int each = charCost[m] * (fnc1 && modes[m] == ALPHANUMERIC && data[i] == '%' ? 2 : 1);
+                    int go = cost[i, m] == int.MaxValue ? int.MaxValue : cost[i, m] + each;
+                    int start = startCost + (4 + CountBits(modes[m])) * 6 + each;
                     int c = Math.Min(go, start);
                     if (c < cost[i + length, m])
                     {
@@ -446,6 +478,8 @@ namespace JalvoRia.VBReport8.BarCode
                     int left = count - done;
                     int fits = left;
                     while (fits > 0 && header + (data ? DataBits(segment.Mode, fits) : 0) > store.FreeBit) fits--;
+                    // UTF-8 の文字はシンボルの間で分けない
+                    while (fits > 0 && fits < left && segment.Mode == BYTE && !shiftJis && (segment.Data[done + fits] & 0xC0) == 0x80) fits--;
                     bool room = header + (data ? DataBits(segment.Mode, fits) : 0) <= store.FreeBit;
                     if (room && (fits == left || (fits > 0 && connect == QRConnect.ConnectAuto)))
                     {

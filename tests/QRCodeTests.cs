@@ -153,6 +153,7 @@ namespace BarCode.Tests
         [InlineData("0123456789012345678901234567890123456789")]
         [InlineData("THE QUICK BROWN FOX 0123")]
         [InlineData("lower case bytes")]
+        [InlineData("ネットワーク")]   // UTF-8: byte pairs that look like Shift_JIS stay out of Kanji mode
         public void ModesReadBack(string value)
         {
             Assert.Equal(value, ReadQR(QR(value)).Text);
@@ -198,10 +199,13 @@ namespace BarCode.Tests
             Assert.Equal(ErrorNo.QRSourceIsEmpty, emptyErrors[0]);
         }
 
-        [Fact]
-        public void ConnectAutoSplitsIntoNumberedSymbols()
+        [Theory]
+        [InlineData("ABCDEFGHIJKLMNOPQRSTUVWXYZ abcdefghijklmnopqrstuvwxyz 0123456")]
+        [InlineData("aお問い合わせは日本語")]   // UTF-8: no Shift_JIS pairs in the parity, no character cut between symbols
+        public void ConnectAutoSplitsIntoNumberedSymbols(string text)
         {
-            string text = "ABCDEFGHIJKLMNOPQRSTUVWXYZ abcdefghijklmnopqrstuvwxyz 0123456";
+            int parity = 0;
+            foreach (byte b in Encoding.UTF8.GetBytes(text)) parity ^= b;
             var parts = new StringBuilder();
             int count = 0;
             for (int i = 0; ; i++)
@@ -219,6 +223,7 @@ namespace BarCode.Tests
                 Result result = ReadQR(barCode);
                 int sequence = (int)result.ResultMetadata[ResultMetadataType.STRUCTURED_APPEND_SEQUENCE];
                 Assert.Equal(i, sequence >> 4);
+                Assert.Equal(parity, (int)result.ResultMetadata[ResultMetadataType.STRUCTURED_APPEND_PARITY]);
                 count = (sequence & 15) + 1;
                 parts.Append(result.Text);
             }
@@ -287,6 +292,9 @@ namespace BarCode.Tests
             gs1.QREscapeCode = 27;
             gs1.Value = "\u001b10104912345678904";
             Assert.Equal("]Q3", ReadQR(gs1).ResultMetadata[ResultMetadataType.SYMBOLOGY_IDENTIFIER]);
+            // FNC1 の英数字モードでは 1 つの % が区切り (GS) なので、データの % は %% と書く
+            gs1.Value = "\u001b110AB%CD";
+            Assert.Equal("10AB%CD", ReadQR(gs1).Text);
         }
 
         [Theory]
