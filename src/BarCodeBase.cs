@@ -235,8 +235,7 @@ namespace JalvoRia.VBReport8.BarCode
         /// </summary>
         protected internal virtual BarCodeSizeD GetScaleSize()
         {
-            int nx = Convert.ToInt32(0.33 * barCodeProp.Zoom / 100 * barCodeProp.DpiX / 25.4);
-            if (nx == 0) nx = 1;
+            double nx = ModuleWidth(Unit.Pixel, barCodeProp.DpiX);
             double symWidth = patternSize * nx * 25.4 / barCodeProp.DpiX;
             bool turned = barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270;
             double symHeight = turned ? barCodeSize.Width : barCodeSize.Height;
@@ -317,7 +316,7 @@ namespace JalvoRia.VBReport8.BarCode
             string s = text.Length > count ? text.Substring(0, count) : text;
             if (unit == Unit.Pixel)
             {
-                using (Font font = new Font(barCodeProp.Font.FontFamily, Math.Max(1, charHeightInPixels), barCodeProp.Font.Style, GraphicsUnit.Pixel))
+                using (Font font = PixelFont(charHeightInPixels))
                 {
                     g.DrawString(s, font, barCodeProp.BarColorBrush, (float)x, (float)y);
                 }
@@ -340,10 +339,18 @@ namespace JalvoRia.VBReport8.BarCode
                 g.PageUnit = pageUnit;
                 return ConvertUnits.InternalConvertUnit(Unit.Pixel, Unit.Millimeter, pixels, dpiX);
             }
-            using (Font font = new Font(barCodeProp.Font.FontFamily, Math.Max(1, charHeightInPixels), barCodeProp.Font.Style, GraphicsUnit.Pixel))
+            using (Font font = PixelFont(charHeightInPixels))
             {
                 return g.MeasureString(text, font).Width;
             }
+        }
+
+        /// <summary>
+        /// The barcode font charHeightInPixels (at least one) pixels high, for pixel output.
+        /// </summary>
+        private Font PixelFont(int charHeightInPixels)
+        {
+            return new Font(barCodeProp.Font.FontFamily, Math.Max(1, charHeightInPixels), barCodeProp.Font.Style, GraphicsUnit.Pixel);
         }
 
         /// <summary>
