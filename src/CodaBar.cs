@@ -3,8 +3,6 @@
  * A to D (StartChar and StopChar; t n * e stand for A B C D). With CheckCharMode, a check character
  * computed by CheckPattern goes before the stop. Each character is 7 elements, bar first.
  */
-using System.Text.RegularExpressions;
-
 namespace JalvoRia.VBReport8.BarCode
 {
     /// <summary>
@@ -51,7 +49,7 @@ namespace JalvoRia.VBReport8.BarCode
                     char stop = StartStop(barCodeProp.StopChar);
                     if (barCodeProp.CheckCharMode && errorNo == ErrorNo.NoError)
                     {
-                        data += CheckCharacter(start + value + stop, Regex.Replace(value, "[^0-9]", ""));
+                        data += CheckCharacter(start + value + stop, value);
                     }
                     barCodeString = start + data + stop;
                     if (errorNo == ErrorNo.NoError)

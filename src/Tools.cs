@@ -219,12 +219,12 @@ namespace JalvoRia.VBReport8.BarCode
 				return '0';
 			}
 			
+			l = k;
 			k = 0;
 			
 			// Scan from the end of the full string and perform calculations
 			foreach (char charPtr in numStr) {
-				// In the VB6 original code, the 1 where the length of numStr (visible=l, invisible=0) is exceeded
-				// Also, the double-digit number is summed when the number of remaining letters <=0
+				// l counts the digits left, this one included: an odd count (from the right) is doubled
 				if (l % 2 != 0) {
 					tmp = (numStr[k++] - 48) * 2;
 					if (tmp >= 10) {
@@ -284,11 +284,11 @@ namespace JalvoRia.VBReport8.BarCode
 				return '0';
 			}
 
+			l = k;
 			k = 0;
 			foreach (char c in numStr)
 			{
-				// In VB6 original code, numStr length (visible=l, invisible=0) exceeds once.
-				// Also, double-digit numbers are summed even if characters are exhausted.
+				// l counts the digits left, this one included: an odd count (from the right) is weighted.
 				if (l % 2 != 0)
 				{
 					oddSum += numStr[k++] - 48;
