@@ -113,10 +113,7 @@ internal class ITF : BarCodeBase
                 {
                     if (isFree == true) buffer[i - 1] = '0';
                     buffer[length - 1] = '\0';
-                    if (checkChar == '\0')
-                    {
-                        checkChar = Tools.Modulus10Weight3(new String(buffer, 0, length - 1));
-                    }
+                    checkChar = Tools.Modulus10Weight3(new String(buffer, 0, length - 1));
                     buffer[length - 1] = checkChar;                    
                 }
 

@@ -70,8 +70,7 @@ namespace JalvoRia.VBReport8.BarCode
                     }
                     if (barCodeProp.CheckCharMode)
                     {
-                        if (checkChar == 0)
-                            checkChar = Tools.Modulus10Weight3(new string(c1, 0, length - 1));
+                        checkChar = Tools.Modulus10Weight3(new string(c1, 0, length - 1));
                         c1[length - 1] = checkChar;
                     }
                     barCodeString = new string(c1, 0, length);

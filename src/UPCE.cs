@@ -153,10 +153,8 @@ namespace JalvoRia.VBReport8.BarCode
                     if (barCodeProp.CheckCharMode)
                     {
                         c1[length - 1] = (char)0;
-                        // The check character is computed from the first seven characters only
-                        // while checkChar is still 0; once it is set, later assignments reuse it.
-                        if (checkChar == 0)
-                            checkChar = SetCheckChar(new string(c1, 0, length - 1));
+                        // The check character is computed from the first seven characters only.
+                        checkChar = SetCheckChar(new string(c1, 0, length - 1));
                         c1[length - 1] = checkChar;
                     }
                     barCodeString = new string(c1, 0, length);
