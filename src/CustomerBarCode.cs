@@ -156,6 +156,7 @@ internal class CustomerBarCode : BarCodeBase
             try
             {
                 errorNo = ErrorNo.NoError;
+                internalValue = "";
                 barCodeString = ConvertValue(value);
                 patternSize = MAX_PATTERN;
                 barCodePattern = new byte[MAX_PATTERN];
