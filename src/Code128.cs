@@ -320,6 +320,7 @@ namespace JalvoRia.VBReport8.BarCode
             DrawDemoString(g, quiet, 0, display);
             g.PageUnit = sourceGraphicsUnit;
             g.Transform = sourceMatrix;
+            sourceMatrix.Dispose();
         }
     }
 }

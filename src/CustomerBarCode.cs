@@ -500,6 +500,7 @@ internal class CustomerBarCode : BarCodeBase
         DrawDemoString(g, 0, 0, display);
         g.PageUnit = sourceGraphicsUnit;
         g.Transform = sourceMatrix;
+        sourceMatrix.Dispose();
     }
 }
 }

@@ -529,6 +529,7 @@ internal class ITF : BarCodeBase
         DrawDemoString(g, bearerBarWidth, bearerBarHeight, display);
         g.PageUnit = sourceGraphicsUnit;
         g.Transform = sourceMatrix;
+        sourceMatrix.Dispose();
     }
 } // ITF;
 }

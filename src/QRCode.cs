@@ -980,6 +980,7 @@ namespace JalvoRia.VBReport8.BarCode
             DrawDemoString(g, quiet + (size / 2 - 5) * module, quiet + (size - 4) * module, display);
             g.PageUnit = sourceGraphicsUnit;
             g.Transform = sourceMatrix;
+            sourceMatrix.Dispose();
         }
 
         #endregion

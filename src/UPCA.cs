@@ -342,6 +342,7 @@ namespace JalvoRia.VBReport8.BarCode
             DrawDemoString(g, 0, 0, display);
             g.PageUnit = oldPageUnit;
             g.Transform = oldMatrix;
+            oldMatrix.Dispose();
         }
     }
 }
