@@ -574,10 +574,10 @@ namespace JalvoRia.VBReport8.BarCode
 		{
 			get
 			{
-				double dpi = dpiY;
+				double dpi = dpiX;
 				if ((rotate == Rotate.Rotate90) || (rotate == Rotate.Rotate270))
 				{
-					dpi = dpiX;
+					dpi = dpiY;
 				}
 				return ConvertUnits.ConvertUnit(unit, Unit.Millimeter, barWidth, dpi);
 			}
@@ -678,10 +678,10 @@ namespace JalvoRia.VBReport8.BarCode
 		{
 			get
 			{
-				double dpi = dpiY;
+				double dpi = dpiX;
 				if ((rotate == Rotate.Rotate90) || (rotate == Rotate.Rotate270))
 				{
-					dpi = dpiX;
+					dpi = dpiY;
 				}
 				return ConvertUnits.ConvertUnit(unit, Unit.Millimeter, element, dpi);
 			}
@@ -716,10 +716,10 @@ namespace JalvoRia.VBReport8.BarCode
 		{
 			get
 			{
-				double dpi = dpiY;
+				double dpi = dpiX;
 				if ((rotate == Rotate.Rotate90) || (rotate == Rotate.Rotate270))
 				{
-					dpi = dpiX;
+					dpi = dpiY;
 				}
 				return ConvertUnits.ConvertUnit(unit, Unit.Millimeter, quiet, dpi);
 			}
@@ -786,10 +786,10 @@ namespace JalvoRia.VBReport8.BarCode
 		{
 			get
 			{
-				double dpi = dpiY;
+				double dpi = dpiX;
 				if ((rotate == Rotate.Rotate90) || (rotate == Rotate.Rotate270))
 				{
-					dpi = dpiX;
+					dpi = dpiY;
 				}
 				return ConvertUnits.ConvertUnit(unit, Unit.Millimeter, charGap, dpi);
 			}
