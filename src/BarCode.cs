@@ -21,6 +21,7 @@ namespace JalvoRia.VBReport8.BarCode
         private Color backColor = Color.White;
         private bool isBinaryValue;
         private EmfType emfType = EmfType.EmfPlusDual;
+        private bool printCanceled;
         private IContainer components;
 
         public event BarCodeErrorEventHandler Error;
@@ -1065,13 +1066,13 @@ namespace JalvoRia.VBReport8.BarCode
             document.Print();
             this.barCodeProp.PrintPositionX = 0.0;
             this.barCodeProp.PrintPositionY = 0.0;
-            return true;
+            return !this.printCanceled;
         }
 
         private void pd_BeginPrint(object sender, PrintEventArgs e)
         {
             // エラーのあるバーコードは印刷を始めない (Mono では PrintPage で取り消しても白紙のページが出る)
-            e.Cancel = this.CreateBarCode().ErrorNo != ErrorNo.None;
+            e.Cancel = this.printCanceled = this.CreateBarCode().ErrorNo != ErrorNo.None;
         }
 
         private void pd_PrintPage(object sender, PrintPageEventArgs e)

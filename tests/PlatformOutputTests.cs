@@ -33,7 +33,7 @@ namespace BarCode.Tests
             string folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
             Directory.CreateDirectory(folder);
             string[] before = Directory.GetFiles(folder, "*.pdf");
-            Assert.True(new Code { Type = BarCodeType.JAN13, Value = "49012345678A" }.Print("bad"));
+            Assert.False(new Code { Type = BarCodeType.JAN13, Value = "49012345678A" }.Print("bad"));
             Assert.True(new Code { Type = BarCodeType.JAN13, Value = "490123456789" }.Print(30, 40, "label"));
             string[] added = new string[0];
             for (int i = 0; i < 120 && added.Length == 0; i++)
