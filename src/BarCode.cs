@@ -1001,13 +1001,21 @@ namespace JalvoRia.VBReport8.BarCode
                     dpiY = this.barCodeProp.DpiY;
                 }
                 RectangleF frameRect = new RectangleF(0f, 0f, (float) ConvertUnits.ConvertUnit(JalvoRia.VBReport8.BarCode.Unit.Millimeter, JalvoRia.VBReport8.BarCode.Unit.Pixel, this.barCodeProp.BarCodeSize.Width, dpiX), (float) ConvertUnits.ConvertUnit(JalvoRia.VBReport8.BarCode.Unit.Millimeter, JalvoRia.VBReport8.BarCode.Unit.Pixel, this.barCodeProp.BarCodeSize.Height, dpiY));
-                Metafile image = new Metafile(stream, hDC, frameRect, MetafileFrameUnit.Pixel, this.emfType);
-                ReleaseDC(IntPtr.Zero, hDC);
-                Graphics graphic = Graphics.FromImage(image);
-                graphic.Clear(this.barCodeProp.BackColor);
-                this.Draw(graphic, barCode, false);
-                graphic.Dispose();
-                image.Dispose();
+                Metafile image;
+                try
+                {
+                    image = new Metafile(stream, hDC, frameRect, MetafileFrameUnit.Pixel, this.emfType);
+                }
+                finally
+                {
+                    ReleaseDC(IntPtr.Zero, hDC);
+                }
+                using (image)
+                using (Graphics graphic = Graphics.FromImage(image))
+                {
+                    graphic.Clear(this.barCodeProp.BackColor);
+                    this.Draw(graphic, barCode, false);
+                }
             }
             catch
             {
