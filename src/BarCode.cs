@@ -1300,24 +1300,24 @@ namespace JalvoRia.VBReport8.BarCode
                     return this.barCodeProp.BarCodeSize;
 
                 case BarCodeType.CodaBar:
-                    return ((CodaBar) barCode).GetScaleSize();
+                    return barCode.GetScaleSize();
 
                 case BarCodeType.Code39:
-                    return ((Code39) barCode).GetScaleSize();
+                    return barCode.GetScaleSize();
 
                 case BarCodeType.Code128:
                 case BarCodeType.GS1:
                 case BarCodeType.GS1Fixed:
-                    return ((Code128) barCode).GetScaleSize();
+                    return barCode.GetScaleSize();
 
                 case BarCodeType.CustomerBarCode:
-                    return ((CustomerBarCode) barCode).GetScaleSize();
+                    return barCode.GetScaleSize();
 
                 case BarCodeType.QRCode:
-                    return ((QRCode) barCode).GetScaleSize();
+                    return barCode.GetScaleSize();
 
                 case BarCodeType.PDF417:
-                    return ((PDF417) barCode).GetScaleSize();
+                    return barCode.GetScaleSize();
             }
             return new BarCodeSizeD(0.0, 0.0);
         }
@@ -1334,48 +1334,48 @@ namespace JalvoRia.VBReport8.BarCode
             {
                 case BarCodeType.JAN13:
                 case BarCodeType.JAN8:
-                    ((JANCode) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.UPCA:
-                    ((UPCA) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.UPCE:
-                    ((UPCE) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.ITF6:
                 case BarCodeType.ITF14:
                 case BarCodeType.ITF16:
                 case BarCodeType.ITF:
-                    ((ITF) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.CodaBar:
-                    ((CodaBar) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.Code39:
-                    ((Code39) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.Code128:
                 case BarCodeType.GS1:
                 case BarCodeType.GS1Fixed:
-                    ((Code128) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.CustomerBarCode:
-                    ((CustomerBarCode) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.QRCode:
-                    ((QRCode) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
 
                 case BarCodeType.PDF417:
-                    ((PDF417) barCode).Draw(g, display);
+                    barCode.Draw(g, display);
                     break;
             }
         }
