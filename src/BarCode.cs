@@ -848,9 +848,7 @@ namespace JalvoRia.VBReport8.BarCode
             }
             if (this.barCodeProp.Unit != JalvoRia.VBReport8.BarCode.Unit.Pixel)
             {
-                double num3 = 96.0;
-                num3 = dpiY = num3;
-                dpiX = num3;
+                dpiX = dpiY = 96.0;
             }
             else
             {
@@ -910,7 +908,7 @@ namespace JalvoRia.VBReport8.BarCode
         public bool Save(string fileName, ImageFormat format, bool resolution)
         {
             Image image = null;
-            bool flag = false;
+            bool saved = false;
             if (format == ImageFormat.Emf)
             {
                 return this.SaveMetafile(fileName);
@@ -919,7 +917,7 @@ namespace JalvoRia.VBReport8.BarCode
             {
                 image = this.GetBitmap(resolution);
                 image.Save(fileName, format);
-                flag = true;
+                saved = true;
             }
             catch
             {
@@ -929,7 +927,7 @@ namespace JalvoRia.VBReport8.BarCode
                 image.Dispose();
                 image = null;
             }
-            return flag;
+            return saved;
         }
 
         public bool Save(Stream stream, ImageFormat format) => 
@@ -938,7 +936,7 @@ namespace JalvoRia.VBReport8.BarCode
         public bool Save(Stream stream, ImageFormat format, bool resolution)
         {
             Image image = null;
-            bool flag = false;
+            bool saved = false;
             if (format == ImageFormat.Emf)
             {
                 return this.SaveMetafile(stream);
@@ -947,7 +945,7 @@ namespace JalvoRia.VBReport8.BarCode
             {
                 image = this.GetBitmap(resolution);
                 image.Save(stream, format);
-                flag = true;
+                saved = true;
             }
             catch
             {
@@ -957,7 +955,7 @@ namespace JalvoRia.VBReport8.BarCode
                 image.Dispose();
                 image = null;
             }
-            return flag;
+            return saved;
         }
 
         private bool SaveMetafile(string fileName)
@@ -971,9 +969,9 @@ namespace JalvoRia.VBReport8.BarCode
             {
                 return false;
             }
-            bool flag = this.SaveMetafile(stream);
+            bool saved = this.SaveMetafile(stream);
             stream.Close();
-            return flag;
+            return saved;
         }
 
         private bool SaveMetafile(Stream stream)
@@ -991,9 +989,7 @@ namespace JalvoRia.VBReport8.BarCode
                 }
                 if (this.barCodeProp.Unit != JalvoRia.VBReport8.BarCode.Unit.Pixel)
                 {
-                    double num3 = 96.0;
-                    num3 = dpiY = num3;
-                    dpiX = num3;
+                    dpiX = dpiY = 96.0;
                 }
                 else
                 {
@@ -1116,17 +1112,17 @@ namespace JalvoRia.VBReport8.BarCode
                 case BarCodeType.JAN13:
                 case BarCodeType.JAN8:
                 {
-                    JANCode code = new JANCode(this.barCodeProp) {
+                    JANCode janCode = new JANCode(this.barCodeProp) {
                         Length = (this.barCodeProp.Type == BarCodeType.JAN13) ? 13 : 8
                     };
-                    code.CalcZoom(this.barCodeProp.Zoom, true);
-                    code.Value = this.barCodeProp.Value;
-                    if (code.ErrorNo != ErrorNo.None)
+                    janCode.CalcZoom(this.barCodeProp.Zoom, true);
+                    janCode.Value = this.barCodeProp.Value;
+                    if (janCode.ErrorNo != ErrorNo.None)
                     {
-                        this.SetError(code.ErrorNo);
+                        this.SetError(janCode.ErrorNo);
                     }
-                    code.CalcBarCodeSize();
-                    return code;
+                    janCode.CalcBarCodeSize();
+                    return janCode;
                 }
                 case BarCodeType.UPCA:
                 {
@@ -1170,7 +1166,7 @@ namespace JalvoRia.VBReport8.BarCode
                     }
                     else if (this.barCodeProp.Type == BarCodeType.ITF16)
                     {
-                        itf.Length = 0x10;
+                        itf.Length = 16;
                     }
                     else
                     {
@@ -1187,75 +1183,75 @@ namespace JalvoRia.VBReport8.BarCode
                 }
                 case BarCodeType.CodaBar:
                 {
-                    CodaBar bar = new CodaBar(this.barCodeProp) {
+                    CodaBar codaBar = new CodaBar(this.barCodeProp) {
                         Value = this.barCodeProp.Value
                     };
-                    if (bar.ErrorNo != ErrorNo.None)
+                    if (codaBar.ErrorNo != ErrorNo.None)
                     {
-                        this.SetError(bar.ErrorNo);
+                        this.SetError(codaBar.ErrorNo);
                     }
-                    bar.CalcBarCodeSize();
-                    return bar;
+                    codaBar.CalcBarCodeSize();
+                    return codaBar;
                 }
                 case BarCodeType.Code39:
                 {
-                    Code39 code2 = new Code39(this.barCodeProp) {
+                    Code39 code39 = new Code39(this.barCodeProp) {
                         Value = this.barCodeProp.Value
                     };
-                    if (code2.ErrorNo != ErrorNo.None)
+                    if (code39.ErrorNo != ErrorNo.None)
                     {
-                        this.SetError(code2.ErrorNo);
+                        this.SetError(code39.ErrorNo);
                     }
-                    code2.CalcBarCodeSize();
-                    return code2;
+                    code39.CalcBarCodeSize();
+                    return code39;
                 }
                 case BarCodeType.Code128:
                 case BarCodeType.GS1:
                 case BarCodeType.GS1Fixed:
                 {
-                    Code128 code3 = new Code128(this.barCodeProp);
+                    Code128 code128 = new Code128(this.barCodeProp);
                     string str = this.barCodeProp.Value;
                     if ((this.barCodeProp.Type != BarCodeType.Code128) && (str[0] != '~'))
                     {
                         str = "~FNC1" + str;
                     }
-                    code3.Value = str;
-                    if (code3.ErrorNo != ErrorNo.None)
+                    code128.Value = str;
+                    if (code128.ErrorNo != ErrorNo.None)
                     {
-                        this.SetError(code3.ErrorNo);
+                        this.SetError(code128.ErrorNo);
                     }
-                    code3.CalcBarCodeSize();
-                    return code3;
+                    code128.CalcBarCodeSize();
+                    return code128;
                 }
                 case BarCodeType.CustomerBarCode:
                 {
-                    CustomerBarCode code4 = new CustomerBarCode(this.barCodeProp);
-                    code4.CalcZoom(this.barCodeProp.Zoom, true);
-                    code4.Value = this.barCodeProp.Value;
-                    if (code4.ErrorNo != ErrorNo.None)
+                    CustomerBarCode customerBarCode = new CustomerBarCode(this.barCodeProp);
+                    customerBarCode.CalcZoom(this.barCodeProp.Zoom, true);
+                    customerBarCode.Value = this.barCodeProp.Value;
+                    if (customerBarCode.ErrorNo != ErrorNo.None)
                     {
-                        this.SetError(code4.ErrorNo);
+                        this.SetError(customerBarCode.ErrorNo);
                     }
-                    code4.CalcBarCodeSize();
-                    return code4;
+                    customerBarCode.CalcBarCodeSize();
+                    return customerBarCode;
                 }
                 case BarCodeType.QRCode:
                 {
-                    QRCode code5 = new QRCode(this.barCodeProp);
+                    QRCode qrCode = new QRCode(this.barCodeProp);
                     if (this.isBinaryValue)
                     {
-                        code5.Value = this.barCodeProp.BinaryValue;
+                        qrCode.Value = this.barCodeProp.BinaryValue;
                     }
                     else
                     {
-                        code5.Value = Encoding.Default.GetBytes(this.barCodeProp.Value);
+                        qrCode.Value = Encoding.Default.GetBytes(this.barCodeProp.Value);
                     }
-                    if (code5.ErrorNo != ErrorNo.None)
+                    if (qrCode.ErrorNo != ErrorNo.None)
                     {
-                        this.SetError(code5.ErrorNo);
+                        this.SetError(qrCode.ErrorNo);
                     }
-                    code5.CalcBarCodeSize();
-                    return code5;
+                    qrCode.CalcBarCodeSize();
+                    return qrCode;
                 }
                 case BarCodeType.PDF417:
                 {
