@@ -200,9 +200,9 @@ internal class CustomerBarCode : BarCodeBase
     {
         int i = 0;
         int n = 0;
-        char[] code128 = new char[Math.Max(sourceString.Length * 4, STOPCHAR + 3)];
+        char[] barCodeChars = new char[Math.Max(sourceString.Length * 4, STOPCHAR + 3)];
 
-        code128[n++] = (char)STARTCHAR;
+        barCodeChars[n++] = (char)STARTCHAR;
 
         foreach (char ch in sourceString)
         {
@@ -210,10 +210,10 @@ internal class CustomerBarCode : BarCodeBase
             for (; charValue[i].ch != 0 && charValue[i].ch != ch; i++)
             {
             }
-            code128[n++] = (char)(charValue[i].val1 + 1);
+            barCodeChars[n++] = (char)(charValue[i].val1 + 1);
             if (charValue[i].val2 != -1)
             {
-                code128[n++] = (char)(charValue[i].val2 + 1);
+                barCodeChars[n++] = (char)(charValue[i].val2 + 1);
             }
         }
 
@@ -223,7 +223,7 @@ internal class CustomerBarCode : BarCodeBase
         {
             while (n < STOPCHAR)
             {
-                code128[n++] = (char)CC4;
+                barCodeChars[n++] = (char)CC4;
             }
         }
 
@@ -232,14 +232,14 @@ internal class CustomerBarCode : BarCodeBase
             n = STOPCHAR;
         }
         int check = 0;
-        code128[n] = '\0';
+        barCodeChars[n] = '\0';
         i = 1;
         for (; i < n; i++)
         {
             int aValue = 0;
             try
             {
-                aValue = Convert.ToInt32(code128[i]) - 1;
+                aValue = Convert.ToInt32(barCodeChars[i]) - 1;
             }
             catch
             {
@@ -254,21 +254,21 @@ internal class CustomerBarCode : BarCodeBase
             check = 19 - check;
         }
 
-        code128[n++] = (char)(check + 1);
-        code128[n++] = (char)(STOPCHAR);
-        code128[n] = '\0';
+        barCodeChars[n++] = (char)(check + 1);
+        barCodeChars[n++] = (char)(STOPCHAR);
+        barCodeChars[n] = '\0';
 
         // reparse check string for user's drawing
-        for (i = 1; code128[i] != STOPCHAR; i++)
+        for (i = 1; barCodeChars[i] != STOPCHAR; i++)
         {
             int aValue = 0;
             int aNextValue = 0;
             try
             {
-                aValue = Convert.ToInt32(code128[i]);
+                aValue = Convert.ToInt32(barCodeChars[i]);
                 if (i < STOPCHAR)
                 {
-                    aNextValue = Convert.ToInt32(code128[i + 1]);
+                    aNextValue = Convert.ToInt32(barCodeChars[i + 1]);
                 }
             }
             catch
@@ -330,7 +330,7 @@ internal class CustomerBarCode : BarCodeBase
             }
         }
 
-        return new string(code128, 0, n);
+        return new string(barCodeChars, 0, n);
     }
 
     protected internal override bool CalcBarCodeSize()

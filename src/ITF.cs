@@ -79,7 +79,7 @@ internal class ITF : BarCodeBase
             try
             {
                 int i, j ;
-                int UNUSED = 0;
+                int start = 0;
                 char[] buffer = new char[length];
                 if (isFree)
                 {
@@ -89,11 +89,11 @@ internal class ITF : BarCodeBase
                     buffer = new char[length];
                     if (orgLength % 2 != 0)
                     {
-                        buffer[UNUSED++] = '0';
+                        buffer[start++] = '0';
                     }
                 }
 
-                i = UNUSED;
+                i = start;
                 j = 0;
                 for (; i < length; i++)
                 {
