@@ -1396,7 +1396,6 @@ namespace JalvoRia.VBReport8.BarCode
 			set
 			{
 				if (font != null) { font.Dispose(); }
-				font = null;
 				font = value;
 			}
 		}

@@ -79,7 +79,6 @@ namespace JalvoRia.VBReport8.BarCode
         public bool SetEnd(byte[] Source, int SourceLen, byte EscCode, bool ShiftJis)
         {
             int i;
-            int Temp;
             byte CheckTotal;
 
             SetFiller();
@@ -145,8 +144,7 @@ namespace JalvoRia.VBReport8.BarCode
                     // インデックス
                     SetBit(i, 4);
                     // シンボル数
-                    Temp = m_DataArraySize - 1;
-                    SetBit(Temp, 4);
+                    SetBit(m_DataArraySize - 1, 4);
                     // チェック文字
                     SetBit(CheckTotal, 8);
                 }

@@ -202,15 +202,12 @@ namespace JalvoRia.VBReport8.BarCode
             // Temporary value
             int tmp = 0;
 
-            // Temporary storage for storing character codes (VB6: Char_Data = Asc(ListStr(Lp3)))
             // Extract only the digits
-            char charData;
             foreach (char charPtr in sourceString)
             {
-                charData = charPtr;
-                if ((charData >= '0') && (charData <= '9'))
+                if ((charPtr >= '0') && (charPtr <= '9'))
                 {
-                    numStr[k++] = charData;
+                    numStr[k++] = charPtr;
                 }
             } 
 			
@@ -268,10 +265,8 @@ namespace JalvoRia.VBReport8.BarCode
 			int k = 0;
 
 			// Extract only the digits
-			char charPtr;
-			foreach (char c in sourceString)
+			foreach (char charPtr in sourceString)
 			{
-				charPtr = c;
 				if ((charPtr >= '0') && (charPtr <= '9'))
 				{
 					numStr[k++] = charPtr;
