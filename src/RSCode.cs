@@ -52,26 +52,26 @@ namespace JalvoRia.VBReport8.BarCode
                 // The feedback term is the data byte XOR the highest register stage.
                 Ln.Add(buf[(parityNumber - 1)]);
 
-                // Walks downward so buf[b3 - 1] is read before it is overwritten. b2 copies Ln
+                // Walks downward so buf[stage - 1] is read before it is overwritten. term copies Ln
                 // because Multi changes its own object, and Ln is needed unchanged for every
                 // stage.
-                for (int b3 = (parityNumber - 1); b3 > 0; b3--)
+                for (int stage = (parityNumber - 1); stage > 0; stage--)
                 {
-                    Garois b2 = new Garois();
-                    b2.SetGarois(Ln);
-                    b2.Multi(g[b3]);
-                    buf[b3].SetGarois(buf[(b3 - 1)]);
-                    buf[b3].Add(b2);
+                    Garois term = new Garois();
+                    term.SetGarois(Ln);
+                    term.Multi(g[stage]);
+                    buf[stage].SetGarois(buf[(stage - 1)]);
+                    buf[stage].Add(term);
                 }
                 buf[0].SetGarois(Ln);
                 buf[0].Multi(g[0]);
             }
             //   バッファからぱりてぃに入れる
-            for (int b1 = 0; b1 < parityNumber; b1++)
+            for (int parity = 0; parity < parityNumber; parity++)
             {
                 // The highest stage is written first, so code[k] receives buf[parityNumber - 1]
                 // and code[n - 1] receives buf[0].
-                code[k + b1] = buf[parityNumber - 1 - b1].Byte;
+                code[k + parity] = buf[parityNumber - 1 - parity].Byte;
             }
         }
 

@@ -212,48 +212,48 @@ namespace JalvoRia.VBReport8.BarCode
         }
 
         /// <summary>
-        /// Builds a 10-digit string in upces[1] through upces[10] from scrstr, with the layout
-        /// chosen by scrstr[6]. Only that range is passed to Tools.Modulus10Weight3, so upces[0]
+        /// Builds a 10-digit string in upces[1] through upces[10] from sourceString, with the layout
+        /// chosen by sourceString[6]. Only that range is passed to Tools.Modulus10Weight3, so upces[0]
         /// does not affect the result.
         /// </summary>
-        private char SetCheckChar(string scrstr)
+        private char SetCheckChar(string sourceString)
         {
             char[] upces = new char[20];
-            upces[0] = scrstr[0];
+            upces[0] = sourceString[0];
             int i = 0;
-            switch (scrstr[6])
+            switch (sourceString[6])
             {
-                // For '0' to '2': positions 1 and 2 take scrstr[1..2], position 3 takes scrstr[6],
-                // four zeros follow, and positions 8 to 10 take scrstr[3..5]. So "0123452" gives
+                // For '0' to '2': positions 1 and 2 take sourceString[1..2], position 3 takes sourceString[6],
+                // four zeros follow, and positions 8 to 10 take sourceString[3..5]. So "0123452" gives
                 // "1220000345".
                 case '0':
                 case '1':
                 case '2':
-                    scrstr.CopyTo(1, upces, 1, 2);
-                    scrstr.CopyTo(6, upces, 3, 1);
+                    sourceString.CopyTo(1, upces, 1, 2);
+                    sourceString.CopyTo(6, upces, 3, 1);
                     for (i = 4; i < 8; i++) upces[i] = '0';
-                    scrstr.CopyTo(3, upces, 8, 3);
+                    sourceString.CopyTo(3, upces, 8, 3);
                     break;
-                // For '3': scrstr[1..3], five zeros, then scrstr[4..5], so "0123453" gives
+                // For '3': sourceString[1..3], five zeros, then sourceString[4..5], so "0123453" gives
                 // "1230000045".
                 case '3':
-                    scrstr.CopyTo(1, upces, 1, 3);
+                    sourceString.CopyTo(1, upces, 1, 3);
                     for (i = 4; i < 9; i++) upces[i] = '0';
-                    scrstr.CopyTo(4, upces, 9, 2);
+                    sourceString.CopyTo(4, upces, 9, 2);
                     break;
-                // For '4': scrstr[1..4], five zeros, then scrstr[5], so "0123454" gives
+                // For '4': sourceString[1..4], five zeros, then sourceString[5], so "0123454" gives
                 // "1234000005".
                 case '4':
-                    scrstr.CopyTo(1, upces, 1, 4);
+                    sourceString.CopyTo(1, upces, 1, 4);
                     for (i = 5; i < 10; i++) upces[i] = '0';
-                    scrstr.CopyTo(5, upces, 10, 1);
+                    sourceString.CopyTo(5, upces, 10, 1);
                     break;
-                // Any other character: scrstr[1..5], four zeros, then scrstr[6], so "0123457"
+                // Any other character: sourceString[1..5], four zeros, then sourceString[6], so "0123457"
                 // gives "1234500007".
                 default:
-                    scrstr.CopyTo(1, upces, 1, 5);
+                    sourceString.CopyTo(1, upces, 1, 5);
                     for (i = 6; i < 10; i++) upces[i] = '0';
-                    scrstr.CopyTo(6, upces, 10, 1);
+                    sourceString.CopyTo(6, upces, 10, 1);
                     break;
             }
             upces[11] = '\0';
