@@ -380,7 +380,7 @@ internal class CustomerBarCode : BarCodeBase
         {
             errorNo = isZoom ? ErrorNo.Zoom : ErrorNo.BarWidth;
             if (barCodeProp.Zoom < 80) barCodeProp.Zoom = 80;
-            if (barCodeProp.Zoom > 120) barCodeProp.Zoom = 200;
+            if (barCodeProp.Zoom > 200) barCodeProp.Zoom = 200;
         }
         if (barCodeProp.Unit == Unit.Pixel)
         {
