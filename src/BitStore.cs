@@ -60,7 +60,7 @@ namespace JalvoRia.VBReport8.BarCode
         {
             int j;
             int BitIndex;
-            byte[] SetBit = new byte[] { 0x80, 0x40, 0x20, 0x10, 0x8, 0x4, 0x2, 0x1 };
+            byte[] BitMask = new byte[] { 0x80, 0x40, 0x20, 0x10, 0x8, 0x4, 0x2, 0x1 };
 
             for (j = Bit - 1; j >= 0 && Value != 0; j--, Value = Value / 2)
             {
@@ -68,7 +68,7 @@ namespace JalvoRia.VBReport8.BarCode
                 {
                     //１にするビット
                     BitIndex = m_BitPosition + j;
-                    m_Data[BitIndex / 8] |= SetBit[BitIndex % 8];
+                    m_Data[BitIndex / 8] |= BitMask[BitIndex % 8];
                 }
             }
 
