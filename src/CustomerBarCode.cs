@@ -179,7 +179,7 @@ internal class CustomerBarCode : BarCodeBase
                         {
                         }
 
-                        int e = ((int)barCode[charValueIndex].dat) & e1;
+                        int e = barCode[charValueIndex].dat & e1;
                         e >>= j * 4;
                         barCodePattern[n++] = (byte)e;
                         barCodePattern[n++] = 0;
@@ -480,18 +480,18 @@ internal class CustomerBarCode : BarCodeBase
             switch ((ElementType)barCodePattern[i])
             {
                 case ElementType.Bar:
-                    FillRectangle(g, (double)i * sbw, j, sbw, charHeight, unit, dpiX, dpiY);
+                    FillRectangle(g, i * sbw, j, sbw, charHeight, unit, dpiX, dpiY);
                     break;
                 case ElementType.HalfShortBar:
-                    FillRectangle(g, (double)i * sbw, j, sbw, charHeight * 2 / 3,
+                    FillRectangle(g, i * sbw, j, sbw, charHeight * 2 / 3,
                         unit, dpiX, dpiY);
                     break;
                 case ElementType.HalfLongBar:
-                    FillRectangle(g, (double)i * sbw, j + charHeight / 3, sbw, charHeight * 2 / 3,
+                    FillRectangle(g, i * sbw, j + charHeight / 3, sbw, charHeight * 2 / 3,
                         unit, dpiX, dpiY);
                     break;
                 case ElementType.ShortBar:
-                    FillRectangle(g, (double)i * sbw, j + charHeight / 3, sbw, charHeight / 3,
+                    FillRectangle(g, i * sbw, j + charHeight / 3, sbw, charHeight / 3,
                         unit, dpiX, dpiY);
                     break;
             }

@@ -297,7 +297,7 @@ internal class ITF : BarCodeBase
                 nWideBar++;
             }
         }
-        double symWidth = ((double)patternSize + nWideBar * 1.5) * nx * 25.4 / barCodeProp.DpiX
+        double symWidth = (patternSize + nWideBar * 1.5) * nx * 25.4 / barCodeProp.DpiX
             + bearerBarWidth * 2;
         double symHeight;
 
@@ -370,7 +370,7 @@ internal class ITF : BarCodeBase
         }
         double bearerBarWidth = barCodeProp.ShowBearer ? 4.8 * barCodeProp.Zoom / 100 : 0;
         double bearerBarHeight = bearerBarWidth;
-        double symWidth = ((double)patternSize + nWideBar * 1.5) * barWidth + bearerBarWidth * 2;
+        double symWidth = (patternSize + nWideBar * 1.5) * barWidth + bearerBarWidth * 2;
         double symHeight = barHeight + bearerBarHeight * 2;
 
         if (barCodeProp.Rotate == Rotate.Rotate90 || barCodeProp.Rotate == Rotate.Rotate270)
@@ -446,7 +446,7 @@ internal class ITF : BarCodeBase
             ConvertUnits.InternalConvertUnit(Unit.Millimeter, unit, 4.8 * barCodeProp.Zoom / 100, dpiY) :
             0;
 
-        double symWidth = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, ((double)patternSize + nWideBar * 1.5) * barWidth + bearerBarWidth * 2, dpiX);
+        double symWidth = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, (patternSize + nWideBar * 1.5) * barWidth + bearerBarWidth * 2, dpiX);
         double symHeight = ConvertUnits.InternalConvertUnit(unit, Unit.Millimeter, barHeight + msgHeight + bearerBarHeight * 2, dpiY);
 
         g.FillRectangle(barCodeProp.BackColorBrush,
@@ -467,7 +467,7 @@ internal class ITF : BarCodeBase
 
         if (barCodeProp.ShowBearer)
         {
-            symWidthNoMargin = ((double)patternSize + nWideBar * 1.5) * barWidth;
+            symWidthNoMargin = (patternSize + nWideBar * 1.5) * barWidth;
             FillRectangle(g, 0, 0, bearerBarWidth, barHeight + bearerBarHeight * 2, unit, dpiX, dpiY);
             FillRectangle(g, 0, 0, symWidthNoMargin + bearerBarWidth * 2, bearerBarHeight, unit, dpiX, dpiY);
             FillRectangle(g, symWidthNoMargin + bearerBarWidth, 0, bearerBarWidth, barHeight + bearerBarHeight * 2, 
@@ -484,7 +484,7 @@ internal class ITF : BarCodeBase
             {
                 case ElementType.Bar:
                     FillRectangle(g,
-                        bearerBarWidth + (double)i * barWidth + wideBarWidth,
+                        bearerBarWidth + i * barWidth + wideBarWidth,
                         bearerBarHeight + j,
                         barWidth, barHeight,
                         unit, dpiX, dpiY);
@@ -494,7 +494,7 @@ internal class ITF : BarCodeBase
                     break;
                 case ElementType.WideBar:
                     FillRectangle(g,
-                        bearerBarWidth + (double)i * barWidth + wideBarWidth,
+                        bearerBarWidth + i * barWidth + wideBarWidth,
                         bearerBarHeight + j,
                         barWidth * 2.5, barHeight,
                         unit, dpiX, dpiY);
