@@ -894,7 +894,6 @@ namespace JalvoRia.VBReport8.BarCode
             graphic.FillRectangle(this.barCodeProp.BackColorBrush, 0f, 0f, (float) width, (float) height);
             this.Draw(graphic, barCode, false);
             graphic.Dispose();
-            graphic = null;
             if (resolution && (this.barCodeProp.Unit == JalvoRia.VBReport8.BarCode.Unit.Pixel))
             {
                 image.SetResolution((float) dpiX, (float) dpiY);
@@ -925,7 +924,6 @@ namespace JalvoRia.VBReport8.BarCode
             if (image != null)
             {
                 image.Dispose();
-                image = null;
             }
             return saved;
         }
@@ -953,7 +951,6 @@ namespace JalvoRia.VBReport8.BarCode
             if (image != null)
             {
                 image.Dispose();
-                image = null;
             }
             return saved;
         }
